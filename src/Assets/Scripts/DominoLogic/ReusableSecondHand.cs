@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DOMINO
+{
+    public abstract class ReusableSecondHand : Identified
+    {
+        public int IdInSecondArray;
+    }
+}

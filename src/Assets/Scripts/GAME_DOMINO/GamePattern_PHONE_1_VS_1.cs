@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using UnityEngine;
+using DOMINO;
+using DOMINO.CLIENT;
+
+
+
+namespace DOMINO
+{
+    public sealed class GamePattern_PHONE_1_VS_1 : GamePattern_PHONE
+    {
+        public GamePattern_PHONE_1_VS_1()
+        {
+            mTypeId = GAME_DOMINO_PATTERN_TYPE.PATTERN_GAME_PHONE_1_VS_1;
+
+            mNumPlayers = 2;
+
+            mIsWithMarket = true;
+            mIsPaired = false;
+
+            mGameTypeDesc = EnumGuiId.GAME_TYPE_PHONE;
+            mGameUsersDesc = EnumGuiId.GAME_1VS1;
+        }
+
+        public static GamePattern Create()
+        {
+            return new GamePattern_PHONE_1_VS_1();
+        }
+        public sealed override GameRules CreateRules()
+        {
+            return sRules.GetFree();
+        }
+        public sealed override void RemoveRules(GameRules _rules)
+        {
+            sRules.Remove((GameRules_PHONE_1_VS_1)_rules);
+        }
+        public sealed override int GetNextPlayerId(int _prevPlayer)
+        {
+            var r = _prevPlayer + 1;
+            if (r >= mNumPlayers)
+                r = 0;
+            return r;
+        }
+
+
+        //------------------------------------------------------------------------------------------------------------------------
+        private static ReusableList< GameRules_PHONE_1_VS_1 >    sRules = new ReusableList<GameRules_PHONE_1_VS_1>();
+    }
+}

@@ -1,0 +1,9 @@
+namespace DOMINO
+{
+    public interface IIdentified
+    {
+        int IdInArray { get; set; }
+
+        void Clear();
+    }
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DOMINO.CLIENT
+{
+    public class GuiGameTypeHelper : GuiGameHelper
+    {
+        [Tooltip("Время ожидания игры.")]
+        public Text mWaitTime;
+
+        [Tooltip("Количество играющих.")]
+        public Text mPlayedUsers;
+
+        [Tooltip("Тип игры.")]
+        public EnumGameType mPatternType;
+
+        [Tooltip("Игра с друзьями?.")]
+        public bool mIsWithFriends;
+
+        public GameObject mWaitRoot;
+        public Text mWaitCount;
+
+        void Awake()
+        {
+            GameManagerClientLobby.OnDominoesInfoUpdated += new GameManagerClientLobby.OnInfoUpdatedHandler(OnGamesInfoChanged);
+            OnGamesInfoChanged();
+        }
+        public void OnGamesInfoChanged()
+        {
+            if (mIsWithFriends)
+                return;
+
+            GamePattern _pattern = GameManager.sGamePatterns[(int)mPatternType];
+            if (mPlayedUsers != null)
+                mPlayedUsers.text = _pattern.mInfoPlayedCount.ToString();
+
+            if (mWaitTime != null)
+                mWaitTime.text = GameManagerClientLobby.GameWaitTimeString(_pattern.mInfoWaitTime);
+
+            if (mTournament != null)
+                mTournament.SetActive(UserInfoClient.Instance.IsInTournament());
+
+            if (mWaitRoot == null)
+                return;
+
+            if (_pattern.mWaitCount > 0)
+            {
+                mWaitRoot.SetActive(true);
+                mWaitCount.text = _pattern.mWaitCount.ToString();
+            }
+            else
+                mWaitRoot.SetActive(false);
+        }
+    }
+}

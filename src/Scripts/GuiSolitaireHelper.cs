@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DOMINO.CLIENT
+{
+    public class GuiSolitaireHelper : GuiGameHelper
+    {
+        public EnumSolitaireType mType;
+    }
+}

@@ -1,0 +1,12 @@
+namespace DOMINO
+{
+    public sealed class GameRules_PHONE_PAIRED : GameRules_PHONE_TWO_TEAMS
+    {
+        public GameRules_PHONE_PAIRED()
+        {
+            mTeams = new TeamPaired[2]{ new TeamPaired(), new TeamPaired() };
+            mPattern = GameManager.sGamePatterns[4];
+            mTableEnds = new int[4];
+        }
+    }
+}

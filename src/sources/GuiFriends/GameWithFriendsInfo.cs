@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace DOMINO.CLIENT
+{
+    public class GameWithFriendsUserInfo
+    {
+        public int mUserId;
+        public bool mIsReady, mIsUnknown;
+        public FriendGamePrefab mPrefab;
+    }
+    public class GameWithFriendsInfo
+    {
+        public GamePattern mPattern;
+        public int mGameId, mGameSecure, mMyInGameId;
+        public int mId;
+        public GameWithFriendsUserInfo[] mUserInfos = new GameWithFriendsUserInfo[GameManager.sMaxPlayers];
+
+        public GameWithFriendsInfo()
+        {
+            mId = 0;
+            for (int i = 0; i < GameManager.sMaxPlayers; i++)
+                mUserInfos[i] = new GameWithFriendsUserInfo();
+        }
+    }
+}
