@@ -1,0 +1,224 @@
+// Stand-in for the Unity engine's UI (UnityEngine.UI, UnityEngine.EventSystems): the components with the
+// fields the code reads and writes. Nothing is drawn; EngineLoop.Screen prints the active texts.
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+	public class UnityEvent
+	{
+		private readonly List<System.Action> mListeners = new List<System.Action>();
+
+		public void AddListener(System.Action _call) { mListeners.Add(_call); }
+		public void RemoveAllListeners() { mListeners.Clear(); }
+
+		public void Invoke()
+		{
+			foreach (System.Action call in mListeners.ToArray())
+				call();
+		}
+	}
+
+	public class UnityEvent<T>
+	{
+		private readonly List<System.Action<T>> mListeners = new List<System.Action<T>>();
+
+		public void AddListener(System.Action<T> _call) { mListeners.Add(_call); }
+		public void RemoveAllListeners() { mListeners.Clear(); }
+
+		public void Invoke(T _value)
+		{
+			foreach (System.Action<T> call in mListeners.ToArray())
+				call(_value);
+		}
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Graphic : MonoBehaviour
+	{
+		public Color color = Color.white;
+		public bool raycastTarget = true;
+	}
+
+	public class Text : Graphic
+	{
+		public string text = "";
+		public int fontSize = 14;
+	}
+
+	public class Image : Graphic
+	{
+		public Sprite sprite;
+		public Sprite overrideSprite;
+		public float fillAmount = 1;
+		public bool preserveAspect;
+	}
+
+	public class RawImage : Graphic
+	{
+		public Texture texture;
+	}
+
+	public class Selectable : MonoBehaviour
+	{
+		public bool interactable = true;
+		public Graphic targetGraphic;
+	}
+
+	public class Button : Selectable
+	{
+		public class ButtonClickedEvent : UnityEvent
+		{
+		}
+
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+	}
+
+	public class Toggle : Selectable
+	{
+		public class ToggleEvent : UnityEvent<bool>
+		{
+		}
+
+		public Graphic graphic;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		private bool mIsOn;
+
+		public bool isOn
+		{
+			get { return mIsOn; }
+			set
+			{
+				if (mIsOn == value)
+					return;
+				mIsOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+	}
+
+	public class Slider : Selectable
+	{
+		public class SliderEvent : UnityEvent<float>
+		{
+		}
+
+		public float minValue;
+		public float maxValue = 1;
+		public bool wholeNumbers;
+		public SliderEvent onValueChanged = new SliderEvent();
+		private float mValue;
+
+		public float value
+		{
+			get { return mValue; }
+			set
+			{
+				float v = Mathf.Clamp(value, minValue, maxValue);
+				if (wholeNumbers)
+					v = Mathf.Round(v);
+				if (mValue == v)
+					return;
+				mValue = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+	}
+
+	public class InputField : Selectable
+	{
+		public string text = "";
+		public Text textComponent;
+		public Graphic placeholder;
+		public int characterLimit;
+	}
+
+	public class Dropdown : Selectable
+	{
+		public class OptionData
+		{
+			public string text;
+
+			public OptionData(string _text)
+			{
+				text = _text;
+			}
+		}
+
+		public class DropdownEvent : UnityEvent<int>
+		{
+		}
+
+		public List<OptionData> options = new List<OptionData>();
+		public Text captionText;
+		public DropdownEvent onValueChanged = new DropdownEvent();
+		private int mValue;
+
+		public int value
+		{
+			get { return mValue; }
+			set
+			{
+				if (mValue == value)
+					return;
+				mValue = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+	}
+
+	public class ScrollRect : MonoBehaviour
+	{
+		public RectTransform content;
+		public Vector2 normalizedPosition;
+		public float verticalNormalizedPosition;
+	}
+}
+
+namespace UnityEngine
+{
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
+	}
+
+	public class Canvas : Behaviour
+	{
+		public Camera worldCamera;
+		public RenderMode renderMode;
+		public float planeDistance = 100;
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public class BaseEventData
+	{
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public Vector2 position;
+	}
+
+	public interface IEventSystemHandler
+	{
+	}
+
+	public interface IPointerEnterHandler : IEventSystemHandler
+	{
+		void OnPointerEnter(PointerEventData _eventData);
+	}
+
+	public interface IPointerExitHandler : IEventSystemHandler
+	{
+		void OnPointerExit(PointerEventData _eventData);
+	}
+
+	public interface IPointerClickHandler : IEventSystemHandler
+	{
+		void OnPointerClick(PointerEventData _eventData);
+	}
+}
