@@ -42,20 +42,20 @@ namespace DOMINO.CLIENT
             string postfix = string.Empty;
 
             int game = GameDominoClient.Instance.mPattern.mTypeId;
-            if (game == (int)EnumGameType.DURAK_REGULAR ||
-                game == (int)EnumGameType.DURAK_EURO)
+            if (game == (int)EnumGameType.KOZEL_RUS_PAIRED ||
+                game == (int)EnumGameType.KOZEL_RUS_1_VS_1)
             {
                 postfix = "rus_";
             }
             else if (
-                game == (int)EnumGameType.DOMINO_REGULAR ||
-                game == (int)EnumGameType.DOMINO_EURO)
+                game == (int)EnumGameType.KOZEL_EUR_PAIRED ||
+                game == (int)EnumGameType.KOZEL_EUR_1_VS_1)
             {
                 postfix = "eur_";
             }
             else if (
-                game == (int)EnumGameType.BILLIARD_REGULAR ||
-                game == (int)EnumGameType.BILLIARD_EURO)
+                game == (int)EnumGameType.PHONE_PAIRED ||
+                game == (int)EnumGameType.PHONE_1_VS_1)
             {
                 postfix = "phone_";
             }

@@ -27,6 +27,12 @@ namespace UnityEngine
 			get { return sIsQuitting; }
 		}
 
+		// The roots of the live objects (templates excluded): where the user's clicks find their component.
+		public static GameObject[] Roots()
+		{
+			return sRoots.ToArray();
+		}
+
 		// The builder creates scene _index's objects and wires their fields, as Unity loads a scene.
 		public static void RegisterScene(int _index, Action _builder)
 		{

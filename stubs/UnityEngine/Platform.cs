@@ -370,9 +370,33 @@ namespace UnityEngine
 			return new Vector3(Screen.width * 0.5f + _position.x, Screen.height * 0.5f + _position.y, _position.z);
 		}
 
+		public Vector3 ScreenToViewportPoint(Vector3 _position)
+		{
+			return new Vector3(_position.x / Screen.width, _position.y / Screen.height, _position.z);
+		}
+
 		public Vector3 ScreenToWorldPoint(Vector3 _position)
 		{
 			return new Vector3(_position.x - Screen.width * 0.5f, _position.y - Screen.height * 0.5f, _position.z);
+		}
+	}
+
+	public static class QualitySettings
+	{
+		public static int sLevel;
+
+		public static void SetQualityLevel(int _level, bool _applyExpensiveChanges)
+		{
+			sLevel = _level;
+		}
+	}
+
+	public static class RectTransformUtility
+	{
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform _rect, Vector2 _screenPoint, Camera _camera, out Vector2 _localPoint)
+		{
+			_localPoint = _screenPoint - (Vector2)_rect.position;
+			return true;
 		}
 	}
 

@@ -40,6 +40,11 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
+
+		public RectTransform rectTransform
+		{
+			get { return transform as RectTransform; }
+		}
 	}
 
 	public class Text : Graphic
@@ -54,6 +59,10 @@ namespace UnityEngine.UI
 		public Sprite overrideSprite;
 		public float fillAmount = 1;
 		public bool preserveAspect;
+
+		public void SetNativeSize()
+		{
+		}
 	}
 
 	public class RawImage : Graphic
@@ -61,10 +70,24 @@ namespace UnityEngine.UI
 		public Texture texture;
 	}
 
+	public struct SpriteState
+	{
+		public Sprite highlightedSprite;
+		public Sprite pressedSprite;
+		public Sprite disabledSprite;
+	}
+
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable = true;
 		public Graphic targetGraphic;
+		public SpriteState spriteState;
+
+		public Image image
+		{
+			get { return targetGraphic as Image; }
+			set { targetGraphic = value; }
+		}
 	}
 
 	public class Button : Selectable
@@ -166,6 +189,12 @@ namespace UnityEngine.UI
 				mValue = value;
 				onValueChanged.Invoke(value);
 			}
+		}
+
+		public void RefreshShownValue()
+		{
+			if (captionText != null && mValue >= 0 && mValue < options.Count)
+				captionText.text = options[mValue].text;
 		}
 	}
 

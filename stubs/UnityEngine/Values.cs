@@ -29,6 +29,12 @@ namespace UnityEngine
 			get { return (float)Math.Sqrt(x * x + y * y); }
 		}
 
+		public void Normalize()
+		{
+			float m = magnitude;
+			this = m > 1e-5f ? this / m : zero;
+		}
+
 		public static float Distance(Vector2 _a, Vector2 _b)
 		{
 			return (_a - _b).magnitude;
@@ -75,6 +81,13 @@ namespace UnityEngine
 			x = _x;
 			y = _y;
 			z = 0;
+		}
+
+		public void Set(float _x, float _y, float _z)
+		{
+			x = _x;
+			y = _y;
+			z = _z;
 		}
 
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
@@ -307,6 +320,11 @@ namespace UnityEngine
 		}
 
 		public Vector3 extents { get { return size * 0.5f; } }
+
+		public void Expand(float _amount)
+		{
+			size += new Vector3(_amount, _amount, _amount);
+		}
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 	}

@@ -30,7 +30,7 @@ namespace DOMINO
         {
             if (mDeck.mDominoInfo[_value].mPairs[_value])
             {
-                GameDominoClient.Instance.CommandStepDo((GamePlayerClient)this, _value, _value, _end);
+                GameDominoClient.Instance.CommandStepDo((GamePlayerClient)this, _value, _value, _end, 0);
                 return true;
             }
             return false;

@@ -605,7 +605,7 @@ namespace DOMINO
                 return true;
             }
             curScoreEnemy.ScoreRemember(prevScoreEnemy, scoreThisGameEnemy);
-            curScoreMy.ScoreRemember(prevScoreMy);
+            curScoreMy.ScoreRemember(prevScoreMy, 0);
 
             return false;
         }
@@ -620,7 +620,7 @@ namespace DOMINO
                     return true;
                 }
                 curScoreEnemy.ScoreRemember(prevScoreEnemy, scoreThisGameEnemy);
-                curScoreMy.ScoreRemember(prevScoreMy);
+                curScoreMy.ScoreRemember(prevScoreMy, 0);
             }
             else if (scoreThisGameEnemy < scoreThisGameMy)
             {
@@ -631,7 +631,7 @@ namespace DOMINO
                     return true;
                 }
                 curScoreMy.ScoreRemember(prevScoreMy, scoreThisGameMy);
-                curScoreEnemy.ScoreRemember(prevScoreEnemy);
+                curScoreEnemy.ScoreRemember(prevScoreEnemy, 0);
             }
             else
             {

@@ -17,7 +17,7 @@ namespace DOMINO.CLIENT
         [Tooltip("Позиция сообщений игрока на столе.")]
         public Transform mMyMessageConnector;
         [Tooltip("Вспомогательные элементы для костей игроков.")]
-        public SceneDeckHelper[] mDecks = new SceneDeckHelper[GameManager.sMaxPlayers];
+        public SceneDeckHelper[] mDecks = new SceneDeckHelper[NetworkableConfig.MaxPlayerCount];
 
         void Awake()
         {

@@ -13,12 +13,12 @@ namespace DOMINO.CLIENT
         public GamePattern mPattern;
         public int mGameId, mGameSecure, mMyInGameId;
         public int mId;
-        public GameWithFriendsUserInfo[] mUserInfos = new GameWithFriendsUserInfo[GameManager.sMaxPlayers];
+        public GameWithFriendsUserInfo[] mUserInfos = new GameWithFriendsUserInfo[NetworkableConfig.MaxPlayerCount];
 
         public GameWithFriendsInfo()
         {
             mId = 0;
-            for (int i = 0; i < GameManager.sMaxPlayers; i++)
+            for (int i = 0; i < NetworkableConfig.MaxPlayerCount; i++)
                 mUserInfos[i] = new GameWithFriendsUserInfo();
         }
     }

@@ -304,7 +304,7 @@ namespace DOMINO.CLIENT
             {
                 return;
             }
-            mCurPage.Unselect();
+            mCurPage.Unselect(true);
         }
         public void GameDestroyed()
         {
@@ -444,7 +444,7 @@ namespace DOMINO.CLIENT
 
             if (mCurPage != null)
             {
-                mCurPage.Unselect();
+                mCurPage.Unselect(true);
             }
 
             mLobbyRoot.gameObject.SetActive(false);
@@ -523,7 +523,7 @@ namespace DOMINO.CLIENT
 
         public void ShowScore()
         {
-            mScoreDetailPanel.Select();
+            mScoreDetailPanel.Select(null);
         }
 
         public void RoundEnd(DominoCommandRoundEnd _command)
@@ -569,7 +569,7 @@ namespace DOMINO.CLIENT
             }
             else
             {
-                _txtId = EnumGuiId.FAIL;
+                _txtId = EnumGuiId.LOOSE;
             }
 
             mInGameMessage.Show(_txtId, 5f);
@@ -585,7 +585,7 @@ namespace DOMINO.CLIENT
         public void OnReturnToLobby()
         {
             PrepareReturnToLobby(false);
-            GuiPageGames.Instance.Select();
+            GuiPageGames.Instance.Select(mCurPage);
             UserInfoClient.Instance.ReturnToLobby();
 
             if (mIsNeedReconnect)
@@ -628,13 +628,13 @@ namespace DOMINO.CLIENT
                 }
                 else
                 {
-                    GuiPageGames.Instance.Select();
+                    GuiPageGames.Instance.Select(mCurPage);
                     ShowInfoPanel(EnumGuiId.ERROR_BAD_CONNECTION_TO_SERVER);
                 }
             }
             else
             {
-                GuiPageGames.Instance.Select();
+                GuiPageGames.Instance.Select(mCurPage);
             }
         }
 
@@ -659,7 +659,7 @@ namespace DOMINO.CLIENT
             }
             mGuiPlayerCur = _player;
 
-            mGuiPlayerCur.Select();
+            mGuiPlayerCur.Select(null);
             mGuiPlayerCur.mMessage.Show(EnumGuiId.PLAYER_NO_STEP, 3f);
             StartCoroutine(CommandStepCanNotFinish());
         }
@@ -874,7 +874,7 @@ namespace DOMINO.CLIENT
                 PrepareReturnToLobby(false);
                 UserInfoClient.Instance.GameDestroyed();
                 UserInfoClient.Instance.OnPause();
-                GuiPageGames.Instance.Select();
+                GuiPageGames.Instance.Select(mCurPage);
                 ProcessInput(false);
             }
         }

@@ -299,6 +299,14 @@ namespace DOMINO.CLIENT
         T_AND_T_16,
         T_AND_T_17,
         T_AND_T_18,
+        LINK_GOOGLE_ERROR,
+        LINK_VK_ERROR,
+        LINK_OK_ERROR,
+        LINK_FB_ERROR,
+        RANDOM_PLAY,
+        DRAW,
+        CREATE_GAME,
+        TITLE_PLAY_WITH_FRIENDS,
 
         COUNT
     }

@@ -6,6 +6,7 @@ namespace DOMINO.CLIENT
     public abstract class GuiEvent : MonoBehaviour
     {
         public static readonly Color sTextDisabledColor = new Color(0.784f, 0.784f, 0.784f, 1f);
+        protected const int SECONDS_IN_MINUTE = 60;
 
         public Button mIcon, mIconType, mBg, mGetButton, mRewardButton;
         public TimerReverse mTimer;

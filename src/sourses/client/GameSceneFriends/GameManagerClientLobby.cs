@@ -152,7 +152,7 @@ namespace DOMINO.CLIENT
                     mCurFriendWaitAvatarWWW = null;
                     return;
                 }
-                mCurFriendWaitAvatarWWW = new WWW(mCurFriendWaitAvatar.GetAvatarUrl() + "?sz=" + IGuiAvatarView.sPhotoSize);
+                mCurFriendWaitAvatarWWW = new WWW(mCurFriendWaitAvatar.GetAvatarUrl() + "?sz=" + NetworkableConfig.AvatarSize);
                 return;
             }
             if(mCurFriendWaitAvatarWWW == null)
@@ -167,14 +167,14 @@ namespace DOMINO.CLIENT
                 if (texture != null)
                 {
                     Vector2 start = Vector2.zero;
-                    Vector2 size = new Vector2(IGuiAvatarView.sPhotoSize, IGuiAvatarView.sPhotoSize);
-                    if (texture.width > IGuiAvatarView.sPhotoSize)
-                        start.x = (texture.width - IGuiAvatarView.sPhotoSize) * 0.5f;
-                    else if (texture.width < IGuiAvatarView.sPhotoSize)
+                    Vector2 size = new Vector2(NetworkableConfig.AvatarSize, NetworkableConfig.AvatarSize);
+                    if (texture.width > NetworkableConfig.AvatarSize)
+                        start.x = (texture.width - NetworkableConfig.AvatarSize) * 0.5f;
+                    else if (texture.width < NetworkableConfig.AvatarSize)
                         size.x = texture.width;
-                    if (texture.height > IGuiAvatarView.sPhotoSize)
-                        start.y = (texture.height - IGuiAvatarView.sPhotoSize) * 0.5f;
-                    else if (texture.height < IGuiAvatarView.sPhotoSize)
+                    if (texture.height > NetworkableConfig.AvatarSize)
+                        start.y = (texture.height - NetworkableConfig.AvatarSize) * 0.5f;
+                    else if (texture.height < NetworkableConfig.AvatarSize)
                         size.y = texture.height;
                     mCurFriendWaitAvatar.SetAvatar(Sprite.Create(texture, new Rect(start.x, start.y, size.x, size.y), size * 0.5f));
                 }
@@ -427,8 +427,8 @@ namespace DOMINO.CLIENT
 
             if (!string.IsNullOrEmpty(playerPicUrl))
             {
-                playerPicUrl = playerPicUrl.Replace("=s96-ns", "=s" + IGuiAvatarView.sPhotoSize + "-ns");
-                playerPicUrl = playerPicUrl.Replace("/s96-c/", "/s" + IGuiAvatarView.sPhotoSize + "-c/");
+                playerPicUrl = playerPicUrl.Replace("=s96-ns", "=s" + NetworkableConfig.AvatarSize + "-ns");
+                playerPicUrl = playerPicUrl.Replace("/s96-c/", "/s" + NetworkableConfig.AvatarSize + "-c/");
             }
             mSigningParams[1] = playerPicUrl;
             mSigningParams[2] = playerName;

@@ -87,6 +87,6 @@ namespace DOMINO.CLIENT
 			SelectPrevPage();
 		}
 
-		public sealed override EnumGuiId GetTitleText() { return mIsToAdd ? EnumGuiId.ADD_FRIEND : EnumGuiId.DELETE_FRIEND; }
+		public sealed override EnumGuiId GetTitleText() { return mIsToAdd ? EnumGuiId.PAGE_ADD_FRIEND : EnumGuiId.PAGE_DELETE_FRIEND; }
 	}
 }

@@ -65,7 +65,7 @@ namespace DOMINO.CLIENT
 		private int mLastVisibleOnline = 0;
 
 		//---------------------------------------------------------------
-		public sealed override EnumGuiId GetTitleText() { return mPattern == null ? EnumGuiId.FRIENDS : EnumGuiId.FRIENDS_GAME; }
+		public sealed override EnumGuiId GetTitleText() { return mPattern == null ? EnumGuiId.PAGE_FRIENDS : EnumGuiId.PAGE_FRIENDS_FOR_GAME; }
 		
 		//---------------------------------------------------------------
 		/// <summary>

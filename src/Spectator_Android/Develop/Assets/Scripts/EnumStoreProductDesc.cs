@@ -38,5 +38,7 @@ namespace DOMINO
         CHIPS_5000,
         CHIPS_10000,
         CHIPS_END,
+
+        NONE = -1,
     }
 }

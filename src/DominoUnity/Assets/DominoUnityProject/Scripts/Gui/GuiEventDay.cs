@@ -75,7 +75,7 @@ namespace DOMINO.CLIENT
         {
             mIsActive = false;
             mTime = GetNeededTime();
-            mUpdateTime = GameManager.sSecondsRelative + SECONDS_IN_DAY;
+            mUpdateTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
             if (_isSelected)
                 Select();
@@ -89,7 +89,7 @@ namespace DOMINO.CLIENT
             {
                 if (IsInteractable())
                 {
-                    mUpdateTime = GameManager.sSecondsRelative + SECONDS_IN_DAY;
+                    mUpdateTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
                     Setup(true);
                     GuiPageEvents.Instance.SortEvents();
@@ -123,7 +123,7 @@ namespace DOMINO.CLIENT
                 mTime = GetNeededTime();
                 if (mTime < GameManager.sSecondsRelative)
                 {
-                    mUpdateTime = GameManager.sSecondsRelative + SECONDS_IN_DAY;
+                    mUpdateTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
                     EnumGuiId readyMessage = GetReadyMessage();
                     if (readyMessage != EnumGuiId.COUNT)

@@ -6,6 +6,7 @@ namespace DOMINO
         public static readonly int sDominoValueMax = 6;
         public static readonly int sDominoValueCount = sDominoValueMax + 1;
         public static readonly int sDominoValueMax_1 = sDominoValueMax - 1;
+        public static readonly int sNumDomino28 = 28;
 
         public int mId;
         public int mValue1;

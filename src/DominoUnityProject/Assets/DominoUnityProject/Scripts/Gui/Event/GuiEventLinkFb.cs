@@ -12,7 +12,7 @@ namespace DOMINO.CLIENT
         }
         protected sealed override EnumGuiId GetReadyMessage()
         {
-            return (UserInfoClient.Instance.IsLinkWithFb()) ? EnumGuiId.LINK_FB_READY : EnumGuiId.LINK_FB_ERROR;
+            return (UserInfoClient.Instance.IsLinkWithFb()) ? EnumGuiId.LINK_WITH_FB_READY : EnumGuiId.LINK_FB_ERROR;
         }
 
         protected sealed override string GetChipsCount()

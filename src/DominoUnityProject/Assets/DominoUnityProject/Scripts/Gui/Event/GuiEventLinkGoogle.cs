@@ -17,7 +17,7 @@ namespace DOMINO.CLIENT
         }
         protected sealed override EnumGuiId GetReadyMessage()
         {
-            return (UserInfoClient.Instance.IsLinkWithGoogle()) ? EnumGuiId.LINK_GOOGLE_READY : EnumGuiId.LINK_GOOGLE_ERROR;
+            return (UserInfoClient.Instance.IsLinkWithGoogle()) ? EnumGuiId.LINK_WITH_GOOGLE_READY : EnumGuiId.LINK_GOOGLE_ERROR;
         }
         protected sealed override string GetChipsCount()
         {

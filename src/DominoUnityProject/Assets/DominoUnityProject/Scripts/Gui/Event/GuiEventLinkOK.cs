@@ -17,7 +17,7 @@ namespace DOMINO.CLIENT
         }
         protected sealed override EnumGuiId GetReadyMessage()
         {
-            return (UserInfoClient.Instance.IsLinkWithOk()) ? EnumGuiId.LINK_OK_READY : EnumGuiId.LINK_OK_ERROR;
+            return (UserInfoClient.Instance.IsLinkWithOk()) ? EnumGuiId.LINK_WITH_OK_READY : EnumGuiId.LINK_OK_ERROR;
         }
         protected sealed override string GetChipsCount()
         {

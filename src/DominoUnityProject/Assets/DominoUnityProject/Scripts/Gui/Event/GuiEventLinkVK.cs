@@ -17,7 +17,7 @@ namespace DOMINO.CLIENT
         }
         protected sealed override EnumGuiId GetReadyMessage()
         {
-            return (UserInfoClient.Instance.IsLinkWithVk()) ? EnumGuiId.LINK_VK_READY : EnumGuiId.LINK_VK_ERROR;
+            return (UserInfoClient.Instance.IsLinkWithVk()) ? EnumGuiId.LINK_WITH_VK_READY : EnumGuiId.LINK_VK_ERROR;
         }
         protected sealed override string GetChipsCount()
         {

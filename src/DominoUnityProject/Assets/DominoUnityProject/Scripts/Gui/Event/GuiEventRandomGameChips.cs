@@ -8,7 +8,7 @@ namespace DOMINO.CLIENT
         }
         protected sealed override EnumGuiId GetReadyMessage()
         {
-            return (UserInfoClient.Instance.IsRandomGamePlayed()) ? EnumGuiId.RANDOM_READY : EnumGuiId.RANDOM_PLAY;
+            return (UserInfoClient.Instance.IsRandomGamePlayed()) ? EnumGuiId.RANDOM_GAME_CHIPS_READY : EnumGuiId.RANDOM_PLAY;
         }
         protected sealed override string GetChipsCount()
         {
