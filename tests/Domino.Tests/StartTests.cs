@@ -1,10 +1,5 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using DOMINO.CLIENT;
-using DOMINO.EXAMPLE;
 using Xunit;
 
 namespace DOMINO.TESTS
@@ -18,26 +13,15 @@ namespace DOMINO.TESTS
 		[Fact]
 		public void StartWithoutServerEndsOnBadConnectionMessage()
 		{
-			Environment.SetEnvironmentVariable("DOMINO_PLAYERPREFS", Path.GetTempFileName());
-			EngineLoop.Reset();
-			Scenes.Register();
-			SceneManager.LoadSceneAsync(0);
+			EngineRun.Start();
 
-			Assert.True(RunUntil(() => GuiPageOk.Instance != null && GuiPageOk.Instance.mIsSelected));
+			Assert.True(EngineRun.RunUntil(() => GuiPageOk.Instance != null && GuiPageOk.Instance.mIsSelected));
 			string screen = EngineLoop.Screen();
 			Assert.Contains(LocalizeManager.GetGuiText(EnumGuiId.ERROR_BAD_CONNECTION_TO_SERVER).Replace("\n", " / "), screen);
 			Assert.Contains(LocalizeManager.GetGuiText(EnumGuiId.EXIT), screen);
 
 			GuiPageOk.Instance.SelectPrevPage();
-			Assert.True(RunUntil(() => EngineLoop.IsQuitting));
-		}
-
-		// Runs frames until _condition holds, for at most 10 seconds.
-		private static bool RunUntil(Func<bool> _condition)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			EngineLoop.Run(() => _condition() || watch.Elapsed.TotalSeconds > 10);
-			return _condition();
+			Assert.True(EngineRun.RunUntil(() => EngineLoop.IsQuitting));
 		}
 	}
 }
