@@ -616,7 +616,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 		if (UserInfoClient.Instance.IsInGame()) {
 			GamePlayerClient _inGamePlayer = GameDominoClient.Instance.GetPlayer (_id);
 			if ((_inGamePlayer != null) && _inGamePlayer.mIsUnknown) {
-				_inGamePlayer.mInfo.Read (r, true);
+				_inGamePlayer.mInfo.Read (r, false);
 				GameDominoClient.Instance.OnPlayerInfoLoaded (_inGamePlayer);
 			} else
 				GameDominoClient.Instance.CheckUnknowns ();
@@ -624,9 +624,9 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 			_player = UserInfoClient.Instance.GetFriend (_id);
 			if (_player == null) {
 				_player = new PlayerInfoClient (_id);
-				_player.Read (r, true);
+				_player.Read (r, false);
 			} else {
-				_player.Read (r, true);
+				_player.Read (r, false);
 				GuiPageFriends.Instance.OnFriendInfoLoaded (_player);
 			}
 			if (GuiPageGameWithFriends.Instance.mIsSelected) {
