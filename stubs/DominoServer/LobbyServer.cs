@@ -1290,8 +1290,11 @@ namespace DOMINO.SERVER
 				_a.mChips += 200;
 				_a.mFlags |= rewardFlag;
 				break;
+			case EnumEventType.STARS_TO_VIP:
+				SendBadCommand(_a.mSession, EnumWordsId.PURCHASE_NOT_COMPLETE);	// the stars would buy VIP: none is granted here
+				return;
 			default:
-				return;										// the stars to VIP would grant VIP: not here
+				return;
 			}
 			NetworkWriter w = Begin(EnumRpc.RpcLobbyGetEventReward);
 			w.Write(type);

@@ -185,7 +185,7 @@ namespace UnityEngine
 
 		//------------------------------------------------------------------------------
 
-		// What a person would see: the text of every active Text, in the hierarchy's order.
+		// What a person would see: every active Text (its object's name, then its text), in the hierarchy's order.
 		public static string Screen()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -194,7 +194,7 @@ namespace UnityEngine
 				foreach (UI.Text text in root.GetComponentsInChildren<UI.Text>())
 				{
 					if (text.enabled && !string.IsNullOrEmpty(text.text))
-						sb.AppendLine(text.text.Replace("\n", " / "));
+						sb.AppendLine(text.gameObject.name + ": " + text.text.Replace("\n", " / "));
 				}
 			}
 			return sb.ToString();
