@@ -1,5 +1,5 @@
-// Stand-in for the game's game server: a plain TCP server on 127.0.0.1 (port 8000 + the client's default
-// additional port 1) that plays the games which LobbyServer starts (905, 909). A client names its game
+// Stand-in for the game's game server: a plain TCP server on 127.0.0.1 (port 8000 + the additional port,
+// default 1 as the client's) that plays the games which LobbyServer starts (905, 909). A client names its game
 // with UserReady (LobbyServer.FindGame); each game is the project's GameDominoServer, which deals and
 // keeps the state, with the project's GameRules playing the bots' seats and scoring. GameDominoServer
 // hands its events to the in-process client, so GameServerGame runs the same round loop and writes the
@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;

@@ -121,6 +121,7 @@ namespace DOMINO.SERVER
 				mPatterns[i] = GamePattern.Create(i);
 			}
 			mTournamentId = GetTournamentId();
+			mPrevTournamentId = mTournamentId - 1;		// last week's, played before this server started: no players
 		}
 
 		public void Start()
@@ -597,7 +598,7 @@ namespace DOMINO.SERVER
 		{
 			LobbyAccount a = new LobbyAccount();
 			a.mIdInArray = mAccounts.Count;
-			a.mUserId = NetworkableConfig.UserMinId + a.mIdInArray;
+			a.mUserId = NetworkableConfig.UserMinId + 1 + a.mIdInArray;
 			a.mPass = Guid.NewGuid().ToString("N");
 			a.mLevel = 1;
 			a.mChips = sStartChips;
@@ -608,7 +609,7 @@ namespace DOMINO.SERVER
 
 		private LobbyAccount FindAccount(int _userId)
 		{
-			int i = _userId - NetworkableConfig.UserMinId;
+			int i = _userId - NetworkableConfig.UserMinId - 1;
 			return i >= 0 && i < mAccounts.Count ? mAccounts[i] : null;
 		}
 
@@ -1403,11 +1404,6 @@ namespace DOMINO.SERVER
 		private void CmdLobbyTournamentInfo(LobbyAccount _a, NetworkReader _r)
 		{
 			bool isCur = _r.ReadBoolean();
-			if (!isCur && mPrevTournament == null)
-			{
-				SendBadCommand(_a.mSession, EnumWordsId.ERROR_TOURNAMENT_NOT_START);
-				return;
-			}
 			int id = isCur ? mTournamentId : mPrevTournamentId;
 			List<LobbyTournamentUser> users = GetTournamentUsers(id);
 			int place = users.FindIndex(user => user.mUserId == _a.mUserId);
