@@ -4,6 +4,8 @@
 //                       args: numbers, true/false, text, enum names, or the index of a live component
 //                       of the parameter's type (e.g. `GuiManager.OnGameSelect 0`)
 //   input N text        sets the text of the N-th live InputField
+//   toggle N            flips the N-th live Toggle, as a tap on it does
+//   slider N value      sets the value of the N-th live Slider, as dragging it does
 //   screen              prints what is visible: the active texts, then the clickable dominoes and table ends
 //   click N             clicks the N-th clickable domino or table end
 //   quit
@@ -71,6 +73,15 @@ namespace DOMINO.EXAMPLE
 				else if (words[0] == "input")
 				{
 					((InputField)Live(typeof(InputField))[int.Parse(words[1])]).text = string.Join(" ", words, 2, words.Length - 2);
+				}
+				else if (words[0] == "toggle")
+				{
+					Toggle toggle = (Toggle)Live(typeof(Toggle))[int.Parse(words[1])];
+					toggle.isOn = !toggle.isOn;
+				}
+				else if (words[0] == "slider")
+				{
+					((Slider)Live(typeof(Slider))[int.Parse(words[1])]).value = float.Parse(words[2], CultureInfo.InvariantCulture);
 				}
 				else
 				{

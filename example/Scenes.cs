@@ -406,6 +406,14 @@ namespace DOMINO.EXAMPLE
 			options.mVibration = Make<Toggle>(options.transform, "Vibration");
 			options.mGdrp = Make<Toggle>(options.transform, "Gdrp");
 			options.mLoadAvatars = Make<Toggle>(options.transform, "LoadAvatars");
+			foreach (Toggle graphics in new Toggle[] { options.mLowGraphics, options.mMediumGraphics, options.mHighGraphics })
+			{
+				graphics.onValueChanged.AddListener(_isOn => options.OnChangeGraphicLevel(graphics));
+			}
+			options.mSoundLevel.onValueChanged.AddListener(_value => options.OnChangeSoundEffectLevel());
+			options.mVibration.onValueChanged.AddListener(_isOn => options.OnVibration());
+			options.mGdrp.onValueChanged.AddListener(_isOn => options.OnGdrp());
+			options.mLoadAvatars.onValueChanged.AddListener(_isOn => options.OnLoadAvatars());
 			page.mTabOptions = options;
 			return page;
 		}
@@ -423,31 +431,33 @@ namespace DOMINO.EXAMPLE
 			GuiPageEvents page = MakePage<GuiPageEvents>(_pages, EnumLobbyPage.EVENTS);
 			Transform t = page.transform;
 			page.mHasEvents = Make(_eventsButton, "HasEvents");
-			GuiEventStarsToVip starsToVip = MakeEvent<GuiEventStarsToVip>(t, EnumEventType.STARS_TO_VIP);
+			GuiEventStarsToVip starsToVip = MakeEvent<GuiEventStarsToVip>(t, EnumEventType.STARS_TO_VIP, EnumGuiId.STARS_TO_VIP_LABEL);
 			starsToVip.mRewardVipButton = MakeButton(starsToVip.transform, "RewardVipButton");
 			page.mEvents = new GuiEvent[]
 			{
-				MakeEvent<GuiEventDayChips>(t, EnumEventType.DAY_CHIPS),
-				MakeEvent<GuiEventLevelChips>(t, EnumEventType.LEVEL_CHIPS),
-				MakeEvent<GuiEventRandomGameChips>(t, EnumEventType.RANDOM_GAME),
-				MakeEvent<GuiEventTickets>(t, EnumEventType.TICKETS),
-				MakeEvent<GuiEventLinkGoogle>(t, EnumEventType.LINK_WITH_GOOGLE),
-				MakeEvent<GuiEventLinkVK>(t, EnumEventType.LINK_WITH_VK),
-				MakeEvent<GuiEventTournament>(t, EnumEventType.TOURNAMENT),
+				MakeEvent<GuiEventDayChips>(t, EnumEventType.DAY_CHIPS, EnumGuiId.EVENT_DAY),
+				MakeEvent<GuiEventLevelChips>(t, EnumEventType.LEVEL_CHIPS, EnumGuiId.EVENT_LEVEL),
+				MakeEvent<GuiEventRandomGameChips>(t, EnumEventType.RANDOM_GAME, EnumGuiId.EVENT_RANDOM_GAME),
+				MakeEvent<GuiEventTickets>(t, EnumEventType.TICKETS, EnumGuiId.EVENT_TICKETS),
+				MakeEvent<GuiEventLinkGoogle>(t, EnumEventType.LINK_WITH_GOOGLE, EnumGuiId.EVENT_GOOGLE),
+				MakeEvent<GuiEventLinkVK>(t, EnumEventType.LINK_WITH_VK, EnumGuiId.EVENT_VK),
+				MakeEvent<GuiEventTournament>(t, EnumEventType.TOURNAMENT, EnumGuiId.EVENT_TOURNAMENT),
 				starsToVip,
-				MakeEvent<GuiEventLinkOK>(t, EnumEventType.LINK_WITH_OK),
-				MakeEvent<GuiEventLinkFb>(t, EnumEventType.LINK_WITH_FB),
-				MakeEvent<GuiEventInviteFriends>(t, EnumEventType.INVITE_FRIENDS),
+				MakeEvent<GuiEventLinkOK>(t, EnumEventType.LINK_WITH_OK, EnumGuiId.EVENT_OK),
+				MakeEvent<GuiEventLinkFb>(t, EnumEventType.LINK_WITH_FB, EnumGuiId.EVENT_FB),
+				MakeEvent<GuiEventInviteFriends>(t, EnumEventType.INVITE_FRIENDS, EnumGuiId.EVENT_INVITE_FRIENDS),
 			};
 			return page;
 		}
 
-		private static T MakeEvent<T>(Transform _parent, EnumEventType _type) where T : GuiEvent
+		// An event with its name, and the label of its get button (which some events set themselves).
+		private static T MakeEvent<T>(Transform _parent, EnumEventType _type, EnumGuiId _name) where T : GuiEvent
 		{
 			T ev = Make<T>(_parent, _type.ToString());
 			Transform t = ev.transform;
 			ev.mEventType = _type;
 			ev.mName = MakeText(t, "Name");
+			ev.mName.gameObject.AddComponent<GuiLocalizedText>().mId = _name;
 			ev.mReward = MakeText(t, "Reward");
 			ev.mTimer = MakeTimer(t, "Timer");
 			ev.mIcon = MakeButton(t, "Icon");
@@ -456,8 +466,13 @@ namespace DOMINO.EXAMPLE
 			ev.mRewardButton = MakeButton(t, "RewardButton");
 			ev.mGetButton = MakeButton(t, "GetButton");
 			ev.mGetText = MakeText(ev.mGetButton.transform, "GetText");
+			ev.mGetText.text = LocalizeManager.GetGuiText(EnumGuiId.GET);
 			return ev;
 		}
+
+		// The size of the statistic lists' viewports: the rows are not laid out and sit at the middle, inside it,
+		// so a list loads its next rows up and down (984, 982) as one scrolled to its ends does.
+		private static readonly Vector2 sListViewportSize = new Vector2(0, 1000);
 
 		// Each tab's toggle is on: the click on a tab comes with its toggle turned on.
 		private static GuiPage BuildStatistic(Transform _pages)
@@ -465,8 +480,8 @@ namespace DOMINO.EXAMPLE
 			GuiPageStatistic page = MakePage<GuiPageStatistic>(_pages, EnumLobbyPage.STATISTIC);
 			Transform t = page.transform;
 			page.mPersonalTab = BuildPersonalTab(t);
-			page.mTournamentCurTab = BuildTournamentTab<GuiPageTabTournamentCur>(t, "TournamentCur");
-			page.mTournamentPrevTab = BuildTournamentTab<GuiPageTabTournamentPrev>(t, "TournamentPrev");
+			page.mTournamentCurTab = BuildTournamentTab<GuiPageTabTournamentCur>(t, "TournamentCur", EnumGuiId.DO_NOT_IN_TOURNAMENT_CUR);
+			page.mTournamentPrevTab = BuildTournamentTab<GuiPageTabTournamentPrev>(t, "TournamentPrev", EnumGuiId.DO_NOT_IN_TOURNAMENT_PREV);
 			foreach (GuiPageTab tab in new GuiPageTab[] { page.mPersonalTab, page.mTournamentCurTab, page.mTournamentPrevTab })
 			{
 				Toggle toggle = Make<Toggle>(t, tab.name + "Tab");
@@ -485,6 +500,7 @@ namespace DOMINO.EXAMPLE
 			tab.mTournaments = MakeText(t, "Tournaments");
 			tab.mGamesViewportRoot = Make(t, "Games");
 			tab.mGamesViewport = (RectTransform)Make(tab.mGamesViewportRoot.transform, "Viewport").transform;
+			tab.mGamesViewport.sizeDelta = sListViewportSize;
 			tab.mGameInfoRoot = Make(tab.mGamesViewport, "List").transform;
 			tab.mLoadingPrefab = Make(tab.mGameInfoRoot, "Loading");
 			GuiGameInfoPrefab row = Make<GuiGameInfoPrefab>(null, "GameInfoPrefab");
@@ -496,15 +512,17 @@ namespace DOMINO.EXAMPLE
 			return tab;
 		}
 
-		private static T BuildTournamentTab<T>(Transform _parent, string _name) where T : GuiPageTabTournament
+		private static T BuildTournamentTab<T>(Transform _parent, string _name, EnumGuiId _notInTournament) where T : GuiPageTabTournament
 		{
 			T tab = Make<T>(_parent, _name);
 			Transform t = tab.transform;
 			tab.mTournamentDesc = MakeText(t, "Desc");
 			tab.mNotInTournament = Make(t, "NotInTournament");
+			MakeText(tab.mNotInTournament.transform, "Message").gameObject.AddComponent<GuiLocalizedText>().mId = _notInTournament;
 			tab.mUserInfoMyPrefab = MakeTournamentRow(t, "UserInfoMy");
 			tab.mScrollViewRoot = Make(t, "Users");
 			tab.mTournamentViewport = (RectTransform)Make(tab.mScrollViewRoot.transform, "Viewport").transform;
+			tab.mTournamentViewport.sizeDelta = sListViewportSize;
 			tab.mTournamentUsersList = Make(tab.mTournamentViewport, "List").transform;
 			tab.mLoadingPrefab = Make(tab.mTournamentUsersList, "Loading");
 			tab.mTournamentUserPrefab = EngineLoop.Prefab(MakeTournamentRow(null, "TournamentUserPrefab").gameObject);

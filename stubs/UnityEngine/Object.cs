@@ -517,7 +517,7 @@ namespace UnityEngine
 				((MonoBehaviour)this).RefreshLife(false, true);
 			mIsDestroyed = true;
 			if (!(this is Transform))
-				mGameObject.mComponents.Remove(this);
+				mGameObject.mComponents.RemoveAll(c => ReferenceEquals(c, this));
 		}
 	}
 

@@ -1703,7 +1703,7 @@ namespace DOMINO.CLIENT
 
             UserInfoClient.Instance.SendPlayerStep(mDominoSelected.mValue1, mDominoSelected.mValue2, _tableEnd);
 
-            mPlayerMy.mSceneDeck.DominoCanNotUsed(mDominoSelected.mIdInDeck);
+            mPlayerMy.mSceneDeck.DominoCanNotUsed(-1);
 
             OnDominoUnselect();
         }
@@ -1936,6 +1936,7 @@ namespace DOMINO.CLIENT
 
         public void CommandSolitaireWinDo(DominoCommand _command)
         {
+            GuiManager.Instance.mInGameMessage.Show(EnumGuiId.GAME_WIN, 5f);
         }
         #endregion SOLITAIRE
 

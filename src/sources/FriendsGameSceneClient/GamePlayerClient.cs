@@ -29,6 +29,9 @@ namespace DOMINO.CLIENT
         }
         protected sealed override void DeckGameStart()
         {
+            if (mDeck == null)
+                mDeck = new DominoDeck();
+            mDeck.GameStart();
         }
         public void InitGui(GuiPlayer _gui, SceneDeckHelper _deck)
         {

@@ -101,7 +101,7 @@ namespace DOMINO.CLIENT
                 {
                     if (ci.Name.Length > 0 && !ci.IsNeutralCulture)
                     {
-                        RegionInfo region = new System.Globalization.RegionInfo(ci.LCID);
+                        RegionInfo region = new System.Globalization.RegionInfo(ci.Name);
                         if (String.Equals(region.ISOCurrencySymbol, meta.isoCurrencyCode, StringComparison.OrdinalIgnoreCase))
                         {
                             mCurRegion = region;

@@ -91,6 +91,7 @@ namespace DOMINO.CLIENT
                 UserInfoClient.sLobbyConnectionClient != null)
             {
                 UserInfoClient.sLobbyConnectionClient.SendInviteFromFriends(mIsInviteOnlyFromFriends.isOn);
+                UserInfoClient.Instance.mIsInviteOnlyFromFriends = mIsInviteOnlyFromFriends.isOn;
             }
 
             base.Unselect(_isRealUnselect);

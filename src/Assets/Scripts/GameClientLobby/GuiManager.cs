@@ -898,7 +898,7 @@ namespace DOMINO.CLIENT
         }
         public void GotoStore()
         {            
-            GuiPageStore.Instance.Select(mCurPage);
+            SelectPage(EnumLobbyPage.STORE);
         }
         public void AdsNotViewed()
         {

@@ -473,6 +473,7 @@ namespace DOMINO.CLIENT
                 if (domino == null)
                     continue;
                 domino.Clear();
+                domino.GetComponent<Collider>().enabled = false;
             }
         }
     }

@@ -75,7 +75,7 @@ namespace DOMINO.CLIENT
 
 		public void EndWork()
 		{
-			enabled = true;
+			enabled = false;
 		}
 		#endregion
 

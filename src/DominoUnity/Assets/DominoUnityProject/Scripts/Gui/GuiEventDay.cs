@@ -83,7 +83,7 @@ namespace DOMINO.CLIENT
 
         void Update()
         {
-            if (mTime < GameManager.sSecondsRelative) return;
+            if (mTime > GameManager.sSecondsRelative) return;
 
             if (mUpdateTime < GameManager.sSecondsRelative)
             {
@@ -94,10 +94,10 @@ namespace DOMINO.CLIENT
                     Setup(true);
                     GuiPageEvents.Instance.SortEvents();
                 }
-            }
-            else
-            {
-                mUpdateTime = GameManager.sSecondsRelative + 2;
+                else
+                {
+                    mUpdateTime = GameManager.sSecondsRelative + 2;
+                }
             }
         }
 

@@ -19,7 +19,7 @@ namespace DOMINO.CLIENT
                 return 0;
             if (UserInfoClient.Instance.mTournamentStarsId != GameManager.sTournamentId)
                 return 0;
-            if (UserInfoClient.Instance.mTournamentStars > 0)
+            if (UserInfoClient.Instance.mTournamentStars == 0)
                 return 0;
             return UserInfoClient.Instance.mTicketsTime;
         }
