@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using DOMINO.CLIENT;
 using DOMINO.EXAMPLE;
 using Xunit;
@@ -10,7 +11,8 @@ namespace DOMINO.TESTS
 	public class PyramidTests
 	{
 		// A non-matching pair only clears the selection; pairs of 12 found among the clickable dominoes are
-		// removed until the pyramid is won or stuck; then a redeal deals it again; capitulate returns to the lobby.
+		// removed until the pyramid is won or stuck; then a redeal deals it again; capitulate returns to the
+		// lobby and leaves no domino tappable for the next game.
 		[Fact]
 		public void PairsOfTwelveAreRemovedUntilWonOrStuckThenTheRedealDealsAgain()
 		{
@@ -64,7 +66,8 @@ namespace DOMINO.TESTS
 
 				Program.Execute("GuiManager.OnCapitulate");
 				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
-				Assert.Empty(Clickables());
+				// the next game deals the same dominoes: none of them may stay tappable
+				Assert.All(GameDominoClient.Instance.mSceneDominos, d => Assert.False(d.GetComponent<BoxCollider>().enabled));
 			}
 		}
 
