@@ -34,7 +34,9 @@ namespace UnityEngine
 
 		public override bool Equals(object _other)
 		{
-			return _other is Object && this == (Object)_other;
+			if (_other != null && !(_other is Object))
+				return false;
+			return this == (Object)_other;
 		}
 
 		public override int GetHashCode()

@@ -160,7 +160,13 @@ namespace DOMINO.TESTS
 				info.RedirectStandardInput = true;
 				info.RedirectStandardOutput = true;
 				mProcess = Process.Start(info);
-				mProcess.OutputDataReceived += (_sender, _e) => { lock (mLines) mLines.Add(_e.Data); };
+				mProcess.OutputDataReceived += (_sender, _e) =>
+				{
+					lock (mLines)
+					{
+						mLines.Add(_e.Data);
+					}
+				};
 				mProcess.BeginOutputReadLine();
 			}
 
@@ -169,7 +175,7 @@ namespace DOMINO.TESTS
 				mProcess.StandardInput.WriteLine(_line);
 			}
 
-			// Types `screen` now and then, with this client's frames running, until a line of it is _line.
+			// Types `screen` now and then until a line of it is _line; the frames of this process run meanwhile.
 			public bool Shows(string _line)
 			{
 				Stopwatch watch = new Stopwatch();

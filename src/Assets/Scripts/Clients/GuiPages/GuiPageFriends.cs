@@ -496,8 +496,8 @@ namespace DOMINO.CLIENT
 					if (mFriendsForGame.Count > 0)
 					{
 						OnFriendSetPartner(mFriendsForGame[0]);
+						return;
 					}
-					return;
 				}
 			}
 			else
