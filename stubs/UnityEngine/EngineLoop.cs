@@ -179,7 +179,6 @@ namespace UnityEngine
 				if (!root.mIsDontDestroyOnLoad)
 					root.DestroyNow();
 			}
-			SceneManager.sActiveScene = index;
 			Build(sSceneBuilders[index]);
 		}
 
@@ -208,28 +207,14 @@ namespace UnityEngine
 		private static Stopwatch sWatch = Stopwatch.StartNew();
 		private static float sLastRealTime;
 		public static float time;
-		public static float deltaTime;
-		public static float unscaledDeltaTime;
 		public static float timeScale = 1;
-		public static int frameCount;
-
-		public static float realtimeSinceStartup
-		{
-			get { return (float)sWatch.Elapsed.TotalSeconds; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return sLastRealTime; }
-		}
+		internal static int frameCount;
 
 		internal static void NextFrame()
 		{
-			float now = realtimeSinceStartup;
-			unscaledDeltaTime = now - sLastRealTime;
+			float now = (float)sWatch.Elapsed.TotalSeconds;
+			time += (now - sLastRealTime) * timeScale;
 			sLastRealTime = now;
-			deltaTime = unscaledDeltaTime * timeScale;
-			time += deltaTime;
 			frameCount++;
 		}
 
@@ -245,30 +230,13 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public int buildIndex;
-	}
-
 	public static class SceneManager
 	{
-		internal static int sActiveScene;
-
 		// Unity loads the scene on a later frame: here, at the start of the next one.
 		public static AsyncOperation LoadSceneAsync(int _index)
 		{
 			EngineLoop.sSceneToLoad = _index;
 			return new AsyncOperation();
-		}
-
-		public static void LoadScene(int _index)
-		{
-			EngineLoop.sSceneToLoad = _index;
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene { buildIndex = sActiveScene };
 		}
 	}
 }
@@ -277,16 +245,5 @@ namespace UnityEngine
 {
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool allowSceneActivation = true;
-
-		public bool isDone
-		{
-			get { return EngineLoop.sSceneToLoad < 0; }
-		}
-
-		public float progress
-		{
-			get { return isDone ? 1 : 0; }
-		}
 	}
 }

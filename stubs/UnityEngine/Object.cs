@@ -49,11 +49,6 @@ namespace UnityEngine
 			return name;
 		}
 
-		public int GetInstanceID()
-		{
-			return base.GetHashCode();
-		}
-
 		//------------------------------------------------------------------------------
 
 		public static void Destroy(Object _object)
@@ -175,7 +170,6 @@ namespace UnityEngine
 			GameObject copy = new GameObject(_source.name, false, ct);
 			copy.mActiveSelf = _source.mActiveSelf;
 			copy.layer = _source.layer;
-			copy.tag = _source.tag;
 			_map[_source] = copy;
 			_map[st] = ct;
 			foreach (Component c in _source.mComponents)
@@ -247,7 +241,6 @@ namespace UnityEngine
 		internal bool mIsDontDestroyOnLoad;
 		internal bool mIsAsset;
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object")
 		{
@@ -380,17 +373,6 @@ namespace UnityEngine
 				child.gameObject.CollectInChildren(_list, _includeInactive);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.mParent)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null)
-					return c;
-			}
-			return default(T);
-		}
-
 		public void SendMessage(string _method)
 		{
 			foreach (Component c in mComponents.ToArray())
@@ -398,24 +380,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour)
 					((MonoBehaviour)c).CallLife(_method);
 			}
-		}
-
-		public bool CompareTag(string _tag)
-		{
-			return tag == _tag;
-		}
-
-		public static GameObject Find(string _name)
-		{
-			foreach (GameObject root in EngineLoop.sRoots.ToArray())
-			{
-				foreach (Transform t in root.GetComponentsInChildren<Transform>())
-				{
-					if (t.gameObject.name == _name)
-						return t.gameObject;
-				}
-			}
-			return null;
 		}
 
 		// Sends Awake, OnEnable and OnDisable as the object and its children become active or inactive.
@@ -465,12 +429,6 @@ namespace UnityEngine
 			get { return mGameObject.transform; }
 		}
 
-		public string tag
-		{
-			get { return mGameObject.tag; }
-			set { mGameObject.tag = value; }
-		}
-
 		public T GetComponent<T>()
 		{
 			return mGameObject.GetComponent<T>();
@@ -494,16 +452,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool _includeInactive = false)
 		{
 			return mGameObject.GetComponentsInChildren<T>(_includeInactive);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return mGameObject.GetComponentInParent<T>();
-		}
-
-		public bool CompareTag(string _tag)
-		{
-			return mGameObject.tag == _tag;
 		}
 
 		public void SendMessage(string _method)
@@ -540,11 +488,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour && !mIsDestroyed)
 					((MonoBehaviour)this).RefreshLife(mGameObject.activeInHierarchy);
 			}
-		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return mEnabled && mGameObject.activeInHierarchy; }
 		}
 	}
 
@@ -639,50 +582,11 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Coroutine StartCoroutine(string _method)
-		{
-			MethodInfo m = FindLifeMethod(GetType(), _method);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null));
-		}
-
-		public void StopCoroutine(Coroutine _routine)
-		{
-			if (_routine != null)
-				_routine.mIsDone = true;
-			mCoroutines.Remove(_routine);
-		}
-
-		public void StopCoroutine(IEnumerator _routine)
-		{
-			mCoroutines.RemoveAll(c => c.mRoutine == _routine);
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in mCoroutines)
 				c.mIsDone = true;
 			mCoroutines.Clear();
-		}
-
-		public void Invoke(string _method, float _seconds)
-		{
-			StartCoroutine(InvokeLater(_method, _seconds));
-		}
-
-		private IEnumerator InvokeLater(string _method, float _seconds)
-		{
-			yield return new WaitForSeconds(_seconds);
-			CallLife(_method);
-		}
-
-		public void CancelInvoke()
-		{
-			StopAllCoroutines();
-		}
-
-		public static void print(object _message)
-		{
-			Debug.Log(_message);
 		}
 	}
 
@@ -727,20 +631,9 @@ namespace UnityEngine
 					mStack.Push((IEnumerator)current);
 					continue;
 				}
-				if (current is Coroutine)
-				{
-					mStack.Push(((Coroutine)current).WaitDone());
-					continue;
-				}
 				return;
 			}
 			mIsDone = true;
-		}
-
-		private IEnumerator WaitDone()
-		{
-			while (!mIsDone)
-				yield return null;
 		}
 	}
 
@@ -756,10 +649,6 @@ namespace UnityEngine
 		{
 			mSeconds = _seconds;
 		}
-	}
-
-	public class WaitForEndOfFrame : YieldInstruction
-	{
 	}
 
 	//------------------------------------------------------------------------------
@@ -778,30 +667,9 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
 	public class HeaderAttribute : Attribute
 	{
 		public HeaderAttribute(string _header)
-		{
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class RangeAttribute : Attribute
-	{
-		public RangeAttribute(float _min, float _max)
-		{
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SpaceAttribute : Attribute
-	{
-		public SpaceAttribute(float _height = 8)
 		{
 		}
 	}

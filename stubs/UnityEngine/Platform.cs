@@ -41,16 +41,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-		}
-
-		public static string persistentDataPath
-		{
-			get { return AppContext.BaseDirectory; }
-		}
-
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
@@ -73,7 +63,6 @@ namespace UnityEngine
 		public static int width = 1280;
 		public static int height = 720;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static float dpi = 160;
 	}
 
 	public static class SystemInfo
@@ -87,9 +76,6 @@ namespace UnityEngine
 				return Convert.ToHexString(hash).ToLowerInvariant();
 			}
 		}
-
-		public static string deviceModel = "Stand-in";
-		public static string operatingSystem = Environment.OSVersion.ToString();
 	}
 
 	public static class Handheld
@@ -134,9 +120,7 @@ namespace UnityEngine
 
 		public static bool HasKey(string _key) { return Values.ContainsKey(_key); }
 		public static void DeleteKey(string _key) { Values.Remove(_key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string _key, int _value) { Values[_key] = _value.ToString(); }
-		public static void SetFloat(string _key, float _value) { Values[_key] = _value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
 		public static void SetString(string _key, string _value) { Values[_key] = _value ?? ""; }
 
 		public static int GetInt(string _key, int _default = 0)
@@ -144,13 +128,6 @@ namespace UnityEngine
 			string v;
 			int i;
 			return Values.TryGetValue(_key, out v) && int.TryParse(v, out i) ? i : _default;
-		}
-
-		public static float GetFloat(string _key, float _default = 0)
-		{
-			string v;
-			float f;
-			return Values.TryGetValue(_key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : _default;
 		}
 
 		public static string GetString(string _key, string _default = "")
@@ -177,11 +154,6 @@ namespace UnityEngine
 			Console.WriteLine(_message);
 		}
 
-		public static void LogWarning(object _message)
-		{
-			Console.WriteLine("Warning: " + _message);
-		}
-
 		public static void LogError(object _message)
 		{
 			Console.WriteLine("Error: " + _message);
@@ -206,7 +178,6 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
@@ -215,16 +186,9 @@ namespace UnityEngine
 	{
 		public static bool touchSupported;
 		public static int touchCount;
-		public static Vector3 mousePosition;
-		public static Vector2 mouseScrollDelta;
 
 		public static Touch GetTouch(int _index) { return new Touch(); }
 		public static bool GetKeyDown(KeyCode _key) { return false; }
-		public static bool GetKey(KeyCode _key) { return false; }
-		public static bool GetMouseButton(int _button) { return false; }
-		public static bool GetMouseButtonDown(int _button) { return false; }
-		public static bool GetMouseButtonUp(int _button) { return false; }
-		public static float GetAxis(string _axis) { return 0; }
 	}
 
 	//------------------------------------------------------------------------------
@@ -264,7 +228,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
 	}
 
 	public class AudioClip : Object
@@ -274,7 +237,6 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector2[] uv = new Vector2[0];
-		public Vector3[] vertices = new Vector3[0];
 		public Bounds bounds;
 	}
 
@@ -357,8 +319,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60;
-		public float orthographicSize = 5;
-		public bool orthographic;
 
 		public static Camera main
 		{
@@ -373,11 +333,6 @@ namespace UnityEngine
 		public Vector3 ScreenToViewportPoint(Vector3 _position)
 		{
 			return new Vector3(_position.x / Screen.width, _position.y / Screen.height, _position.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 _position)
-		{
-			return new Vector3(_position.x - Screen.width * 0.5f, _position.y - Screen.height * 0.5f, _position.z);
 		}
 	}
 
@@ -403,7 +358,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Material material = new Material();
-		public Material sharedMaterial;
 		public bool enabled = true;
 
 		public Bounds bounds
@@ -419,7 +373,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh = new Mesh();
-		public Mesh sharedMesh;
 	}
 
 	public class Collider : Component
@@ -435,56 +388,21 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float volume = 1;
-		public bool mute;
-
-		public void Play()
-		{
-		}
 
 		public void PlayOneShot(AudioClip _clip)
-		{
-		}
-
-		public void PlayOneShot(AudioClip _clip, float _volume)
-		{
-		}
-
-		public void Stop()
 		{
 		}
 	}
 
 	public class Animation : Behaviour
 	{
-		public bool Play()
-		{
-			return true;
-		}
-
 		public bool Play(string _name)
 		{
 			return true;
 		}
 
 		public void Stop()
-		{
-		}
-
-		public bool isPlaying
-		{
-			get { return false; }
-		}
-	}
-
-	public class Animator : Behaviour
-	{
-		public void SetTrigger(string _name)
-		{
-		}
-
-		public void SetBool(string _name, bool _value)
 		{
 		}
 	}

@@ -13,7 +13,7 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType
 	{
-		Consumable, NonConsumable, Subscription
+		Consumable
 	}
 
 	public enum PurchaseProcessingResult
@@ -82,7 +82,6 @@ namespace UnityEngine.Purchasing
 	{
 		public string localizedPriceString;
 		public string isoCurrencyCode;
-		public string localizedTitle;
 	}
 
 	public class Product
@@ -102,11 +101,6 @@ namespace UnityEngine.Purchasing
 		{
 			Product product;
 			return mProducts.TryGetValue(_id, out product) ? product : null;
-		}
-
-		public Product[] all
-		{
-			get { return new List<Product>(mProducts.Values).ToArray(); }
 		}
 	}
 
@@ -160,7 +154,7 @@ namespace UnityEngine.Purchasing
 			StandInStore store = new StandInStore(_listener);
 			foreach (string id in _builder.mProductIds)
 			{
-				ProductMetadata meta = new ProductMetadata { localizedPriceString = (0.99m + id.Length).ToString(System.Globalization.CultureInfo.InvariantCulture), isoCurrencyCode = "USD", localizedTitle = id };
+				ProductMetadata meta = new ProductMetadata { localizedPriceString = (0.99m + id.Length).ToString(System.Globalization.CultureInfo.InvariantCulture), isoCurrencyCode = "USD" };
 				store.mProducts.mProducts[id] = new Product { id = id, metadata = meta };
 			}
 			EngineLoop.Post(() => _listener.OnInitialized(store, store));
@@ -220,24 +214,10 @@ namespace UnityEngine
 			mClassName = _className;
 		}
 
-		public void Call(string _method, params object[] _args)
-		{
-		}
-
-		public T Call<T>(string _method, params object[] _args)
-		{
-			return default(T);
-		}
-
 		public void CallStatic(string _method, params object[] _args)
 		{
 			if (_method == "SignIn")
 				EngineLoop.Post(() => SendToReceivers("OnSignInError", "Sign-in is not available on this device"));
-		}
-
-		public T CallStatic<T>(string _method, params object[] _args)
-		{
-			return default(T);
 		}
 
 		public T GetStatic<T>(string _field) where T : class

@@ -80,26 +80,6 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		public Transform Find(string _name)
-		{
-			foreach (Transform child in mChildren)
-			{
-				if (child.gameObject.name == _name)
-					return child;
-			}
-			return null;
-		}
-
-		public bool IsChildOf(Transform _parent)
-		{
-			for (Transform t = this; t != null; t = t.mParent)
-			{
-				if (t == _parent)
-					return true;
-			}
-			return false;
-		}
-
 		//------------------------------------------------------------------------------
 
 		public Vector3 localPosition
@@ -120,12 +100,6 @@ namespace UnityEngine
 			set { mLocalScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return mLocalRotation.eulerAngles; }
-			set { mLocalRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
@@ -137,31 +111,10 @@ namespace UnityEngine
 			set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 position
 		{
 			get { return mParent == null ? mLocalPosition : mParent.TransformPoint(mLocalPosition); }
 			set { mLocalPosition = mParent == null ? value : mParent.InverseTransformPoint(value); }
-		}
-
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
 		}
 
 		public Vector3 TransformPoint(Vector3 _point)
@@ -175,20 +128,6 @@ namespace UnityEngine
 			Vector3 scale = lossyScale;
 			return new Vector3(scale.x == 0 ? 0 : local.x / scale.x, scale.y == 0 ? 0 : local.y / scale.y, scale.z == 0 ? 0 : local.z / scale.z);
 		}
-
-		public void Translate(Vector3 _delta)
-		{
-			mLocalPosition += _delta;
-		}
-
-		public void Rotate(Vector3 _eulerAngles)
-		{
-			mLocalRotation = mLocalRotation * Quaternion.Euler(_eulerAngles);
-		}
-
-		public void LookAt(Vector3 _target)
-		{
-		}
 	}
 
 	//------------------------------------------------------------------------------
@@ -200,8 +139,6 @@ namespace UnityEngine
 		public Vector2 anchorMin;
 		public Vector2 anchorMax;
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 offsetMin;
-		public Vector2 offsetMax;
 
 		public Rect rect
 		{

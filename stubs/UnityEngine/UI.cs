@@ -5,19 +5,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-	public class UnityEvent
-	{
-		private readonly List<System.Action> mListeners = new List<System.Action>();
-
-		public void AddListener(System.Action _call) { mListeners.Add(_call); }
-		public void RemoveAllListeners() { mListeners.Clear(); }
-
-		public void Invoke()
-		{
-			foreach (System.Action call in mListeners.ToArray())
-				call();
-		}
-	}
 
 	public class UnityEvent<T>
 	{
@@ -39,7 +26,6 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 
 		public RectTransform rectTransform
 		{
@@ -50,31 +36,20 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public Sprite overrideSprite;
-		public float fillAmount = 1;
-		public bool preserveAspect;
 
 		public void SetNativeSize()
 		{
 		}
 	}
 
-	public class RawImage : Graphic
-	{
-		public Texture texture;
-	}
-
 	public struct SpriteState
 	{
-		public Sprite highlightedSprite;
 		public Sprite pressedSprite;
-		public Sprite disabledSprite;
 	}
 
 	public class Selectable : MonoBehaviour
@@ -92,11 +67,6 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable
 	{
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 	}
 
 	public class Toggle : Selectable
@@ -130,7 +100,6 @@ namespace UnityEngine.UI
 
 		public float minValue;
 		public float maxValue = 1;
-		public bool wholeNumbers;
 		public SliderEvent onValueChanged = new SliderEvent();
 		private float mValue;
 
@@ -140,8 +109,6 @@ namespace UnityEngine.UI
 			set
 			{
 				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (wholeNumbers)
-					v = Mathf.Round(v);
 				if (mValue == v)
 					return;
 				mValue = v;
@@ -153,9 +120,6 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		public string text = "";
-		public Text textComponent;
-		public Graphic placeholder;
-		public int characterLimit;
 	}
 
 	public class Dropdown : Selectable
@@ -175,7 +139,6 @@ namespace UnityEngine.UI
 		}
 
 		public List<OptionData> options = new List<OptionData>();
-		public Text captionText;
 		public DropdownEvent onValueChanged = new DropdownEvent();
 		private int mValue;
 
@@ -193,31 +156,16 @@ namespace UnityEngine.UI
 
 		public void RefreshShownValue()
 		{
-			if (captionText != null && mValue >= 0 && mValue < options.Count)
-				captionText.text = options[mValue].text;
 		}
-	}
-
-	public class ScrollRect : MonoBehaviour
-	{
-		public RectTransform content;
-		public Vector2 normalizedPosition;
-		public float verticalNormalizedPosition;
 	}
 }
 
 namespace UnityEngine
 {
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
-	}
 
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera;
-		public RenderMode renderMode;
-		public float planeDistance = 100;
 	}
 }
 
@@ -244,10 +192,5 @@ namespace UnityEngine.EventSystems
 	public interface IPointerExitHandler : IEventSystemHandler
 	{
 		void OnPointerExit(PointerEventData _eventData);
-	}
-
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick(PointerEventData _eventData);
 	}
 }

@@ -115,11 +115,6 @@ namespace UnityEngine
 			return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z;
 		}
 
-		public static Vector3 Cross(Vector3 _a, Vector3 _b)
-		{
-			return new Vector3(_a.y * _b.z - _a.z * _b.y, _a.z * _b.x - _a.x * _b.z, _a.x * _b.y - _a.y * _b.x);
-		}
-
 		public static float Angle(Vector3 _from, Vector3 _to)
 		{
 			float d = _from.magnitude * _to.magnitude;
@@ -216,24 +211,6 @@ namespace UnityEngine
 			return Slerp(_a, _b, _t);
 		}
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double sinX = 2 * (w * x - y * z);
-				double ax = Math.Abs(sinX) >= 1 ? Math.PI / 2 * Math.Sign(sinX) : Math.Asin(sinX);
-				double ay = Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
-				double az = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
-				return new Vector3(Wrap(ax), Wrap(ay), Wrap(az));
-			}
-		}
-
-		private static float Wrap(double _radians)
-		{
-			float d = (float)(_radians * Mathf.Rad2Deg);
-			return d < 0 ? d + 360 : d;
-		}
-
 		public static Quaternion operator *(Quaternion _a, Quaternion _b)
 		{
 			return new Quaternion(
@@ -268,11 +245,6 @@ namespace UnityEngine
 		}
 
 		public static Color white { get { return new Color(1, 1, 1); } }
-		public static Color black { get { return new Color(0, 0, 0); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
-		public static Color red { get { return new Color(1, 0, 0); } }
-		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 	}
 
 	public struct Rect
@@ -301,11 +273,6 @@ namespace UnityEngine
 		{
 			return _point.x >= xMin && _point.x < xMax && _point.y >= yMin && _point.y < yMax;
 		}
-
-		public bool Overlaps(Rect _other)
-		{
-			return _other.xMax > xMin && _other.xMin < xMax && _other.yMax > yMin && _other.yMin < yMax;
-		}
 	}
 
 	public struct Bounds
@@ -333,35 +300,15 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
-		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
-		public const float Infinity = float.PositiveInfinity;
-		public const float Epsilon = float.Epsilon;
+		public const float Deg2Rad = (float)Math.PI / 180f;
+		public const float Rad2Deg = 180f / (float)Math.PI;
 
 		public static float Abs(float _v) { return Math.Abs(_v); }
-		public static int Abs(int _v) { return Math.Abs(_v); }
 		public static float Sqrt(float _v) { return (float)Math.Sqrt(_v); }
-		public static float Sin(float _v) { return (float)Math.Sin(_v); }
-		public static float Cos(float _v) { return (float)Math.Cos(_v); }
-		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
-		public static float Pow(float _v, float _p) { return (float)Math.Pow(_v, _p); }
-		public static float Min(float _a, float _b) { return Math.Min(_a, _b); }
-		public static int Min(int _a, int _b) { return Math.Min(_a, _b); }
-		public static float Max(float _a, float _b) { return Math.Max(_a, _b); }
-		public static int Max(int _a, int _b) { return Math.Max(_a, _b); }
-		public static float Sign(float _v) { return _v >= 0 ? 1 : -1; }
-		public static int RoundToInt(float _v) { return (int)Math.Round(_v, MidpointRounding.ToEven); }
-		public static int FloorToInt(float _v) { return (int)Math.Floor(_v); }
-		public static int CeilToInt(float _v) { return (int)Math.Ceiling(_v); }
-		public static float Round(float _v) { return (float)Math.Round(_v, MidpointRounding.ToEven); }
-		public static float Floor(float _v) { return (float)Math.Floor(_v); }
-		public static float Ceil(float _v) { return (float)Math.Ceiling(_v); }
 		public static float Clamp(float _v, float _min, float _max) { return _v < _min ? _min : (_v > _max ? _max : _v); }
 		public static int Clamp(int _v, int _min, int _max) { return _v < _min ? _min : (_v > _max ? _max : _v); }
 		public static float Clamp01(float _v) { return Clamp(_v, 0, 1); }
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-		public static bool Approximately(float _a, float _b) { return Math.Abs(_a - _b) < 1e-6f * Math.Max(1, Math.Max(Math.Abs(_a), Math.Abs(_b))); }
 	}
 
 	public static class Random
@@ -382,11 +329,6 @@ namespace UnityEngine
 		public static float Range(float _min, float _max)
 		{
 			return _min + (float)sRandom.NextDouble() * (_max - _min);
-		}
-
-		public static void InitState(int _seed)
-		{
-			sRandom = new System.Random(_seed);
 		}
 	}
 }
