@@ -18,7 +18,7 @@ namespace DOMINO.TESTS
 			string prefs = Path.GetTempFileName();
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(prefs);
+				EngineRun.SignInAsGuest(prefs);
 				Program.Execute("GuiManager.SelectPage EVENTS");
 				GuiEvent day = GuiPageEvents.Instance.mEvents[(int)EnumEventType.DAY_CHIPS];
 				Assert.True(day.mGetButton.interactable);
@@ -62,10 +62,10 @@ namespace DOMINO.TESTS
 		{
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(null);
+				EngineRun.SignInAsGuest();
 				int otherId = UserInfoClient.Instance.mUserId;
 				TakePartInTournament();
-				SignInAsGuest(Path.GetTempFileName());
+				EngineRun.SignInAsGuest(Path.GetTempFileName());
 				int chips = UserInfoClient.Instance.mChips;
 				TakePartInTournament();
 				Assert.Equal(chips - NetworkableConfig.TournamentCost, UserInfoClient.Instance.mChips);
@@ -108,15 +108,6 @@ namespace DOMINO.TESTS
 		}
 
 		//------------------------------------------------------------------------------
-
-		// A start as a new guest from the first-login page.
-		private static void SignInAsGuest(string _prefs)
-		{
-			EngineRun.Start(_prefs);
-			Assert.True(EngineRun.RunUntil(() => GuiManager.Instance != null && GuiManager.Instance.mCurPage is GuiPageFirstLogin));
-			Program.Execute("GuiPageFirstLogin.OnGuest");
-			Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
-		}
 
 		// The tournament event's button, confirmed: the games page comes back with the tournament on.
 		private static void TakePartInTournament()

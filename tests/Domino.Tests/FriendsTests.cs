@@ -22,9 +22,9 @@ namespace DOMINO.TESTS
 			string prefs = Path.GetTempFileName();
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(null);
+				EngineRun.SignInAsGuest();
 				int friendId = UserInfoClient.Instance.mUserId;
-				SignInAsGuest(prefs);
+				EngineRun.SignInAsGuest(prefs);
 				Program.Execute("GuiManager.SelectPage FRIENDS");
 				GuiManager.Instance.ResetInfoPanel();
 				Program.Execute("input 0");
@@ -80,7 +80,7 @@ namespace DOMINO.TESTS
 			using (EngineRun.StartServers())
 			using (ExampleProcess friend = new ExampleProcess(friendPrefs))
 			{
-				SignInAsGuest(null);
+				EngineRun.SignInAsGuest();
 				Assert.True(friend.Shows("Title: " + LocalizeManager.GetGuiText(EnumGuiId.PAGE_FIRST_LOGIN)));
 				friend.Type("GuiPageFirstLogin.OnGuest");
 				Assert.True(friend.Shows("Title: " + LocalizeManager.GetGuiText(EnumGuiId.PAGE_GAME_RANDOM)));
@@ -114,15 +114,6 @@ namespace DOMINO.TESTS
 		}
 
 		//------------------------------------------------------------------------------
-
-		// A start as a new guest from the first-login page.
-		private static void SignInAsGuest(string _prefs)
-		{
-			EngineRun.Start(_prefs);
-			Assert.True(EngineRun.RunUntil(() => GuiManager.Instance != null && GuiManager.Instance.mCurPage is GuiPageFirstLogin));
-			Program.Execute("GuiPageFirstLogin.OnGuest");
-			Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
-		}
 
 		// A start with the account saved in _prefs.
 		private static void SignInAgain(string _prefs)

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using DOMINO.CLIENT;
 using DOMINO.EXAMPLE;
 using Xunit;
@@ -11,16 +10,6 @@ namespace DOMINO.TESTS
 	[Collection("Engine")]
 	public class OfflineTests
 	{
-		// The game's waits (bots' steps, between rounds, the table's animations) run on GameManager.sMilliseconds,
-		// counted from the time origin that GameManager keeps: moving the origin back lets them pass sooner.
-		private sealed class GameClock : GameManager
-		{
-			public static void Skip(double _milliseconds)
-			{
-				sGloabalTime = sGloabalTime.AddMilliseconds(-_milliseconds);
-			}
-		}
-
 		// Without VIP: the disconnect message offers no offline play, and OnTryOffline shows the only-VIP message
 		// with the store button; the client stays online.
 		[Fact]
@@ -57,21 +46,13 @@ namespace DOMINO.TESTS
 				UserInfoClient.Instance.GamePrepare(true);
 
 				EngineLoop.sFramesPerSecond = 1000;
-				string win = LocalizeManager.GetGuiText(EnumGuiId.WIN);
-				string loss = LocalizeManager.GetGuiText(EnumGuiId.LOOSE);
-				Text message = GuiManager.Instance.mInGameMessage.mText;
-				Assert.True(EngineRun.RunUntil(() =>
-				{
-					GameClock.Skip(1000);
-					ClickAStep();
-					return message.gameObject.activeInHierarchy && (message.text == win || message.text == loss);
-				}, 60));
+				Assert.True(EngineRun.PlayToGameEnd(60));
 
 				GuiScoreGamePanelTwoTeams score = (GuiScoreGamePanelTwoTeams)GuiManager.Instance.mScoreGamePanel2;
 				int scoreMy = int.Parse(score.mScoreMy.text.Split(' ')[0]);
 				int scoreEnemy = int.Parse(score.mScoreEnemy.text.Split(' ')[0]);
 				Assert.True(Math.Max(scoreMy, scoreEnemy) > pattern.mEndScore);
-				Assert.Equal(scoreMy < scoreEnemy ? win : loss, message.text);
+				Assert.Equal(LocalizeManager.GetGuiText(scoreMy < scoreEnemy ? EnumGuiId.WIN : EnumGuiId.LOOSE), GuiManager.Instance.mInGameMessage.mText.text);
 
 				Program.Execute("GuiManager.OnCapitulate");
 				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
@@ -83,17 +64,6 @@ namespace DOMINO.TESTS
 			{
 				GameManagerClientLobby.sIsOffline = false;
 				EngineLoop.sFramesPerSecond = framesPerSecond;
-			}
-		}
-
-		// The user's click as the example's `click N`: a table end when the chosen domino asks for one, else a domino.
-		private static void ClickAStep()
-		{
-			string[] lines = Program.ScreenText().Split('\n');
-			string pick = Array.Find(lines, _l => _l.Contains(": table end")) ?? Array.Find(lines, _l => _l.Contains(": domino"));
-			if (pick != null)
-			{
-				Program.Execute("click " + pick.Split(' ')[1].TrimEnd(':'));
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace DOMINO.TESTS
 			string prefs = Path.GetTempFileName();
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(prefs);
+				EngineRun.SignInAsGuest(prefs);
 				Program.Execute("GuiManager.SelectPage PROFILE");
 				Assert.Equal(UserInfoClient.Instance.mUserId.ToString(), GuiPageProfile.Instance.mUserId.text);
 				GuiPageProfile.Instance.mIsInviteOnlyFromFriends.isOn = true;
@@ -61,7 +61,7 @@ namespace DOMINO.TESTS
 		{
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(null);
+				EngineRun.SignInAsGuest();
 				Assert.True(EngineRun.RunUntil(() => Store.Instance.IsInitialized()));
 				Program.Execute("GuiManager.GotoStore");
 				Assert.Equal(LocalizeManager.GetGuiText(EnumGuiId.STORE_NOT_SIGNED), GuiPageOkCancel.Instance.mMessage.text);
@@ -106,7 +106,7 @@ namespace DOMINO.TESTS
 			string prefs = Path.GetTempFileName();
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(prefs);
+				EngineRun.SignInAsGuest(prefs);
 				Program.Execute("GuiManager.SelectPage PROFILE");
 				GuiTabOptions options = GuiPageProfile.Instance.mTabOptions;
 				bool isGdrp = !options.mGdrp.isOn;
@@ -135,7 +135,7 @@ namespace DOMINO.TESTS
 		{
 			using (EngineRun.StartServers())
 			{
-				SignInAsGuest(null);
+				EngineRun.SignInAsGuest();
 				Program.Execute("GuiManager.SelectPage PROFILE");
 				Program.Execute("GuiPageProfile.OnReport");
 				GuiManager.Instance.ResetInfoPanel();
@@ -174,14 +174,5 @@ namespace DOMINO.TESTS
 		}
 
 		//------------------------------------------------------------------------------
-
-		// A start with PlayerPrefs in _prefs (a new file when null), signed in as a new guest from the first-login page.
-		private static void SignInAsGuest(string _prefs)
-		{
-			EngineRun.Start(_prefs);
-			Assert.True(EngineRun.RunUntil(() => GuiManager.Instance != null && GuiManager.Instance.mCurPage is GuiPageFirstLogin));
-			Program.Execute("GuiPageFirstLogin.OnGuest");
-			Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
-		}
 	}
 }

@@ -18,10 +18,7 @@ namespace DOMINO.TESTS
 		{
 			using (EngineRun.StartServers())
 			{
-				EngineRun.Start();
-				Assert.True(EngineRun.RunUntil(() => GuiManager.Instance != null && GuiManager.Instance.mCurPage is GuiPageFirstLogin));
-				Program.Execute("GuiPageFirstLogin.OnGuest");
-				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
+				EngineRun.SignInAsGuest();
 
 				Program.Execute("GuiManager.OnSolitaireGameSelect 0");
 				Program.Execute("GuiManager.StartGame true");

@@ -1,0 +1,85 @@
+using DOMINO.CLIENT;
+using DOMINO.EXAMPLE;
+using Xunit;
+
+namespace DOMINO.TESTS
+{
+	// Job 3: the random online game with the stand-in lobby and game servers.
+	[Collection("Engine")]
+	public class OnlineGameTests
+	{
+		// Kids' Kozel (European) 1 vs 1 for a ticket, with a bot (905, 932, 909, the game server): the user steps
+		// through the clickable dominoes and table ends until the game ends with a win or a loss (910);
+		// OnCapitulate then returns to the lobby.
+		[Fact]
+		public void RandomGameWithABotIsPlayedToItsEndAndReturnsToTheLobby()
+		{
+			using (EngineRun.StartServers(true))
+			{
+				EngineRun.SignInAsGuest();
+				int tickets = UserInfoClient.Instance.mTickets;
+				WaitForGame(EnumGameType.KOZEL_KIDS_EUR);
+				Program.Execute("Toggle.set_isOn true");
+
+				Assert.True(EngineRun.PlayToGameEnd(40));
+				Assert.Equal(tickets - 1, UserInfoClient.Instance.mTickets);
+
+				Program.Execute("GuiManager.OnCapitulate");
+				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
+				Assert.Equal(EnumLobbyState.LogedIn, UserInfoClient.Instance.mState);
+				Assert.False(GuiManager.Instance.mGameRoot.activeSelf);
+			}
+		}
+
+		// Stop waiting (930/907): after the confirmation the games page is back and no ticket is paid.
+		[Fact]
+		public void WaitForARandomGameIsStopped()
+		{
+			using (EngineRun.StartServers())
+			{
+				EngineRun.SignInAsGuest();
+				int tickets = UserInfoClient.Instance.mTickets;
+				WaitForGame(EnumGameType.KOZEL_RUS_PAIRED);
+
+				Program.Execute("GuiPageGameRandom.OnStopWait");
+				Assert.Equal(LocalizeManager.GetGuiText(EnumGuiId.STOP_WAIT_GAME), GuiPageOkCancel.Instance.mMessage.text);
+				Program.Execute("GuiPageOkCancel.Ok");
+				Assert.True(EngineRun.RunUntil(() => UserInfoClient.Instance.mState == EnumLobbyState.LogedIn));
+				Assert.True(GuiPageGames.Instance.mIsSelected);
+				Assert.Equal(tickets, UserInfoClient.Instance.mTickets);
+			}
+		}
+
+		// Mid-game OnCapitulate asks first; giving up (970) counts a surrendered game (923) and returns to the lobby.
+		[Fact]
+		public void GameIsGivenUpMidwayAfterTheQuestion()
+		{
+			using (EngineRun.StartServers())
+			{
+				EngineRun.SignInAsGuest();
+				WaitForGame(EnumGameType.KOZEL_RUS_1_VS_1);
+				Program.Execute("Toggle.set_isOn true");
+				Assert.True(EngineRun.RunUntil(() => GameDominoClient.Instance.mState == EnumGameState.START));
+
+				Program.Execute("GuiManager.OnCapitulate");
+				Assert.Equal(LocalizeManager.GetGuiText(EnumGuiId.IS_CAPITULATE), GuiPageOkCancel.Instance.mMessage.text);
+				Assert.Equal(EnumLobbyState.GameStart, UserInfoClient.Instance.mState);
+				Program.Execute("GuiPageOkCancel.Ok");
+				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
+				Assert.Equal(EnumLobbyState.LogedIn, UserInfoClient.Instance.mState);
+				Assert.Equal(1, UserInfoClient.Instance.mGameSurrendered);
+				Assert.False(GuiManager.Instance.mGameRoot.activeSelf);
+			}
+		}
+
+		//------------------------------------------------------------------------------
+
+		// The random game of _type for a ticket: its wait page (906).
+		private static void WaitForGame(EnumGameType _type)
+		{
+			Program.Execute("GuiManager.OnGameSelect " + (int)_type);	// the games page's helpers go in type order
+			Program.Execute("GuiManager.StartGame true");
+			Assert.True(EngineRun.RunUntil(() => GuiPageGameRandom.Instance.mIsSelected));
+		}
+	}
+}
