@@ -147,6 +147,7 @@ namespace DOMINO.EXAMPLE
 
 			gui.mInfoPanel = Make<GuiInfoPanel>(root, "InfoPanel");
 			gui.mInfoPanel.mText = MakeText(gui.mInfoPanel.transform, "Text");
+			gui.mInfoPanel.mHidePos = new Vector2(0, Screen.height);
 			gui.mFastLoader = Make<GuiFastLoader>(root, "FastLoader");
 			gui.mFastLoader.mMessage = MakeText(gui.mFastLoader.transform, "Message");
 			gui.mFastLoader.mClickText = MakeText(gui.mFastLoader.transform, "ClickText");

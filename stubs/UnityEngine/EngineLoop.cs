@@ -184,7 +184,8 @@ namespace UnityEngine
 
 		//------------------------------------------------------------------------------
 
-		// What a person would see: every active Text (its object's name, then its text), in the hierarchy's order.
+		// What a person would see: every active Text on the screen (its object's name, then its text), in the
+		// hierarchy's order. A panel moved off the screen is not seen.
 		public static string Screen()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -192,11 +193,22 @@ namespace UnityEngine
 			{
 				foreach (UI.Text text in root.GetComponentsInChildren<UI.Text>())
 				{
-					if (text.enabled && !string.IsNullOrEmpty(text.text))
+					if (text.enabled && !string.IsNullOrEmpty(text.text) && IsOnScreen(text.transform))
 						sb.AppendLine(text.gameObject.name + ": " + text.text.Replace("\n", " / "));
 				}
 			}
 			return sb.ToString();
+		}
+
+		private static bool IsOnScreen(Transform _transform)
+		{
+			for (Transform t = _transform; t != null; t = t.mParent)
+			{
+				RectTransform rect = t as RectTransform;
+				if (rect != null && (Math.Abs(rect.anchoredPosition.x) >= UnityEngine.Screen.width || Math.Abs(rect.anchoredPosition.y) >= UnityEngine.Screen.height))
+					return false;
+			}
+			return true;
 		}
 	}
 
