@@ -217,7 +217,7 @@ namespace DOMINO.SERVER
 				a.mGameSurrendered++;
 				if (a.mTournamentId == mTournamentId)
 				{
-					a.mTournamentScore -= NetworkableConfig.LevelScorePenalty;
+					a.mTournamentScore = Math.Max(0, a.mTournamentScore - NetworkableConfig.LevelScorePenalty);
 				}
 				a.mLevelScore = Math.Max(0, a.mLevelScore - NetworkableConfig.LevelScorePenalty);
 				AddGameInfo(a, game, 0, 1 << game.GetSeat(_userId), false);
@@ -1085,7 +1085,7 @@ namespace DOMINO.SERVER
 			}
 		}
 
-		// 944: cancels the game with friends -> 920 to its players ready and to the canceller
+		// 944: cancels the game with friends -> 920 to its other players online and to the canceller
 		private void CmdLobbyGameWithFriendsCancel(LobbyAccount _a, NetworkReader _r)
 		{
 			LobbyGame game = FindGameWithFriends(_r.ReadInt32(), _r.ReadInt32(), _a);
@@ -1124,7 +1124,8 @@ namespace DOMINO.SERVER
 			Send(_session);
 		}
 
-		// ends a game with friends before its start: 920 to the other players ready
+		// ends a game with friends before its start: 920 to the other players online, accepted or still invited
+		// (not those in another game or a random wait)
 		private void CancelGame(LobbyGame _game, int _cancellerId)
 		{
 			mGames.Remove(_game.mId);
@@ -1134,10 +1135,10 @@ namespace DOMINO.SERVER
 				if (a.mGame == _game)
 				{
 					a.mGame = null;
-					if (id != _cancellerId)
-					{
-						SendGameWithFriendsCancel(a.mSession, false, _cancellerId);
-					}
+				}
+				if (id != _cancellerId && a.mGame == null && a.mWaitType < 0)
+				{
+					SendGameWithFriendsCancel(a.mSession, false, _cancellerId);
 				}
 			}
 		}

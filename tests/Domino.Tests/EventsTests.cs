@@ -56,7 +56,8 @@ namespace DOMINO.TESTS
 
 		// Job 9: taking part (976/977) takes the chips; with too few left the store is offered; a game given up
 		// shows in the games history (984/985); the current table (980-983) has the user's place, loads the rows
-		// above it from there, and a row opens that player (939/916); the previous table says the user was not in it.
+		// above it from there, with the user taking part, and a row opens that player (939/916); the previous table
+		// says the user was not in it.
 		[Fact]
 		public void TournamentTakesChipsAndTheStatisticShowsTablesHistoryAndPlayers()
 		{
@@ -94,6 +95,7 @@ namespace DOMINO.TESTS
 				Assert.Equal(new[] { "1", "2" }, new[] { rows[0].mPlace.text, rows[1].mPlace.text });
 				Assert.Equal(otherId, rows[0].mUserInfo.mUserId);
 				Assert.Equal(LocalizeManager.GetGuiText(EnumGuiId.YOU), rows[1].mNameText.text);
+				Assert.False(tab.mNotInTournament.activeSelf);		// the game given up keeps the score at 0
 
 				tab.OnUserInfo(rows[0]);
 				Assert.True(EngineRun.RunUntil(() => GuiPageAddDeleteFriend.Instance.mIsSelected));

@@ -70,10 +70,11 @@ namespace DOMINO.TESTS
 			}
 		}
 
-		// Job 7: the friend declines the invitation (944; 920 to the player waiting), then accepts the next
-		// one (917, 943/919) and the game starts for both (905, 909, the game server's deal).
+		// Job 7: the player cancels before the friend answers (944; 920 to the friend still invited), the friend
+		// declines the next invitation (944; 920 to the player waiting), then accepts the third one (917, 943/919)
+		// and the game starts for both (905, 909, the game server's deal).
 		[Fact]
-		public void FriendDeclinesThenJoinsAndTheGameStartsForBoth()
+		public void GameWithAFriendIsCancelledByEitherThenStartsForBoth()
 		{
 			string friendPrefs = Path.GetTempFileName();
 			File.WriteAllText(friendPrefs, "Port\t" + EngineRun.sPort + "\n");
@@ -92,7 +93,17 @@ namespace DOMINO.TESTS
 				Program.Execute("GuiPageAddDeleteFriend.OnAddFriend");
 
 				InviteFriend();
+				friend.Type("GuiManager.ResetInfoPanel");	// the events' messages would come first
 				string invitation = "Title: " + LocalizeManager.GetGuiText(EnumGuiId.TITLE_PLAY_WITH_FRIENDS);
+				Assert.True(friend.Shows(invitation));
+				Program.Execute("GuiPageGameWithFriends.OnCancelGame");
+				Program.Execute("GuiPageOkCancel.Ok");
+				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
+				Assert.True(friend.Shows("Text: " + LocalizeManager.GetGuiText(EnumGuiId.GAME_WITH_FRIENDS_CANCELED)));
+				friend.Type("GuiPageGameWithFriends.OnCancelGame");
+				Assert.True(friend.Shows("Title: " + LocalizeManager.GetGuiText(EnumGuiId.PAGE_GAME_RANDOM)));
+
+				InviteFriend();
 				Assert.True(friend.Shows(invitation));
 				friend.Type("GuiPageGameWithFriends.OnCancelGame");
 				friend.Type("GuiPageOkCancel.Ok");
