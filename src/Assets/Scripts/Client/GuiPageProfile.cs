@@ -225,6 +225,7 @@ namespace DOMINO.CLIENT
             mLanguageDD.value = mLastLanguageId;
             mLanguageDD.RefreshShownValue();
             mCurLanguageId = mLastLanguageId;
+            GuiManager.Instance.SelectPage(this);
         }
     }
 }

@@ -271,8 +271,12 @@ namespace DOMINO.CLIENT
         public void SelectPage(GuiPage _nextPage)
         {
             ProcessInput(true);
-            if (GameManagerClientLobby.sIsOffline && _nextPage.mType == EnumLobbyPage.STORE)
+            if ((GameManagerClientLobby.sIsOffline || Store.Instance == null) && _nextPage.mType == EnumLobbyPage.STORE)
             {
+                if (mCurPage == null) // Ok of a question (GotoStore): back to its page
+                {
+                    GuiPageOkCancel.Instance.SelectPrevPage();
+                }
                 return;
             }
             if (this.mCurPage == _nextPage)
@@ -839,7 +843,7 @@ namespace DOMINO.CLIENT
                 UserInfoClient.Instance.Capitulate();
                 return;
             }
-            GuiPageOkCancel.Instance.Select(null, EnumGuiId.IS_CAPITULATE, new GuiPageOkCancel.OkCancelHandler(DoCapitulate), null, EnumGuiId.CAPITULATE, EnumGuiId.CANCEL, null, true);
+            GuiPageOkCancel.Instance.Select(null, EnumGuiId.IS_CAPITULATE, new GuiPageOkCancel.OkCancelHandler(DoCapitulate), new GuiPageOkCancel.OkCancelHandler(UnselectCurPage), EnumGuiId.CAPITULATE, EnumGuiId.CANCEL, null, true);
         }
 
         private void DoCapitulate()
