@@ -6,7 +6,8 @@
 //   input N text        sets the text of the N-th live InputField
 //   toggle N            flips the N-th live Toggle, as a tap on it does
 //   slider N value      sets the value of the N-th live Slider, as dragging it does
-//   screen              prints what is visible: the active texts, then the clickable dominoes and table ends
+//   screen              prints what is visible: the active texts, then the clickable dominoes and table ends,
+//                       then the shown input fields, toggles and sliders (with their N, name and value)
 //   click N             clicks the N-th clickable domino or table end
 //   quit
 using System;
@@ -94,7 +95,8 @@ namespace DOMINO.EXAMPLE
 			}
 		}
 
-		// What a person would see: the active texts, then the dominoes and table ends that can be clicked.
+		// What a person would see: the active texts, then the dominoes and table ends that can be clicked, then the
+		// input fields, toggles and sliders on the screen with the index that `input`, `toggle` and `slider` take.
 		public static string ScreenText()
 		{
 			StringBuilder sb = new StringBuilder(EngineLoop.Screen());
@@ -110,6 +112,21 @@ namespace DOMINO.EXAMPLE
 				else
 				{
 					sb.AppendLine("click " + i + ": table end " + end.mEndId + " (" + GameDominoClient.Instance.mRules.mTableEnds[end.mEndId] + ")");
+				}
+			}
+			string[] commands = { "input", "toggle", "slider" };
+			Type[] types = { typeof(InputField), typeof(Toggle), typeof(Slider) };
+			for (int k = 0; k < types.Length; k++)
+			{
+				List<Component> fields = Live(types[k]);
+				for (int i = 0; i < fields.Count; i++)
+				{
+					InputField input = fields[i] as InputField;
+					Toggle toggle = fields[i] as Toggle;
+					if (fields[i].gameObject.activeInHierarchy && EngineLoop.IsOnScreen(fields[i].transform))
+					{
+						sb.AppendLine(commands[k] + " " + i + ": " + fields[i].gameObject.name + " " + (input != null ? "\"" + input.text + "\"" : toggle != null ? (toggle.isOn ? "on" : "off") : ((Slider)fields[i]).value.ToString(CultureInfo.InvariantCulture)));
+					}
 				}
 			}
 			return sb.ToString();

@@ -200,7 +200,7 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
-		private static bool IsOnScreen(Transform _transform)
+		public static bool IsOnScreen(Transform _transform)
 		{
 			for (Transform t = _transform; t != null; t = t.mParent)
 			{

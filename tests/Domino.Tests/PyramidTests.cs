@@ -11,10 +11,11 @@ namespace DOMINO.TESTS
 	public class PyramidTests
 	{
 		// A non-matching pair only clears the selection; pairs of 12 found among the clickable dominoes are
-		// removed until the pyramid is won or stuck; then a redeal deals it again; capitulate returns to the
-		// lobby and leaves no domino tappable for the next game.
+		// removed, and the redeal of the rest deals them again when no pair is face up, until the pyramid is
+		// cleared and won; then a redeal deals it again; capitulate returns to the lobby and leaves no domino
+		// tappable for the next game.
 		[Fact]
-		public void PairsOfTwelveAreRemovedUntilWonOrStuckThenTheRedealDealsAgain()
+		public void PairsOfTwelveAreRemovedAndTheRestRedealtUntilWonThenTheRedealDealsAgain()
 		{
 			using (EngineRun.StartServers())
 			{
@@ -31,31 +32,28 @@ namespace DOMINO.TESTS
 				Program.Execute("click " + second);
 				Assert.Equal(dominoes, Clickables());
 
-				int removed = 0;
-				int[] pair;
-				while ((pair = FindPair(dominoes)) != null)
+				GuiSolitarePyramid buttons = GuiManager.Instance.mSolitarePyramid;
+				while (dominoes.Count > 0)
 				{
+					int[] pair = FindPair(dominoes);
+					if (pair == null)
+					{
+						Assert.True(buttons.mRedealCurrentButton.interactable);
+						Program.Execute("GuiSolitarePyramid.OnRedealCurrent");
+						Assert.True(EngineRun.RunUntil(() => GameDominoClient.Instance.mIsProcessInput, 20));
+						dominoes = Clickables();
+						continue;
+					}
 					string domino1 = dominoes[pair[0]];
 					string domino2 = dominoes[pair[1]];
 					Program.Execute("click " + pair[0]);
 					Program.Execute("click " + pair[1]);
-					removed += 2;
 					dominoes = Clickables();
 					Assert.DoesNotContain(domino1, dominoes);
 					Assert.DoesNotContain(domino2, dominoes);
 				}
-
-				GuiSolitarePyramid buttons = GuiManager.Instance.mSolitarePyramid;
-				if (removed == 28)
-				{
-					Assert.True(EngineRun.RunUntil(() => GuiManager.Instance.mInGameMessage.gameObject.activeInHierarchy, 3));
-					Assert.Contains(LocalizeManager.GetGuiText(EnumGuiId.GAME_WIN), Program.ScreenText());
-				}
-				else
-				{
-					Assert.NotEmpty(dominoes);
-					Assert.True(buttons.mRedealCurrentButton.interactable);
-				}
+				Assert.True(EngineRun.RunUntil(() => GuiManager.Instance.mInGameMessage.gameObject.activeInHierarchy, 3));
+				Assert.Contains(LocalizeManager.GetGuiText(EnumGuiId.GAME_WIN), Program.ScreenText());
 				Assert.True(buttons.mRedealButton.interactable);
 
 				Program.Execute("GuiSolitarePyramid.OnRedeal");
