@@ -847,11 +847,8 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 		while ((_id = r.ReadInt32 ())>=0) {
 			_count++;
 			GuiGameInfoPrefab _item = GuiPageStatistic.Instance.mPersonalTab.GetGamePrefab (_id);
-			if (_item == null) {
-				r.ReadInt32 (); r.ReadInt32 (); r.ReadInt32 (); r.ReadInt32 (); r.ReadBoolean ();	// the rest of the record
-				r.ReadInt32 (); r.ReadInt32 (); r.ReadInt32 (); r.ReadInt32 ();
+			if (_item == null)
 				continue;
-			}
 			int _duration = r.ReadInt32();
 			_item.mId = _id;
 			_item.mDuration = _duration;

@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> sRoots = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
-		internal static readonly List<Object> sToDestroy = new List<Object>();
 		internal static readonly Dictionary<int, Action> sSceneBuilders = new Dictionary<int, Action>();
 		private static readonly List<Action> sPosted = new List<Action>();
 		internal static int sBuilding;
@@ -70,7 +69,6 @@ namespace UnityEngine
 				root.DestroyNow();
 			sRoots.Clear();
 			sBehaviours.Clear();
-			sToDestroy.Clear();
 			sSceneBuilders.Clear();
 			sSceneToLoad = -1;
 			sIsQuitting = false;
@@ -135,9 +133,6 @@ namespace UnityEngine
 				if (b.mIsStarted && IsRunning(b))
 					b.CallLife("LateUpdate");
 			}
-			foreach (Object o in sToDestroy.ToArray())
-				o.DestroyNow();
-			sToDestroy.Clear();
 		}
 
 		private static bool IsRunning(MonoBehaviour _behaviour)

@@ -64,11 +64,6 @@ namespace UnityEngine.Networking
 		internal byte[] mBuffer = new byte[64];
 		internal int mPosition;
 
-		public short Position
-		{
-			get { return (short)mPosition; }
-		}
-
 		public void StartMessage(short _msgType)
 		{
 			mPosition = 0;
@@ -106,11 +101,6 @@ namespace UnityEngine.Networking
 			byte[] bytes = Encoding.UTF8.GetBytes(_value ?? string.Empty);
 			BinaryPrimitives.WriteUInt16LittleEndian(Reserve(2), (ushort)bytes.Length);
 			bytes.CopyTo(Reserve(bytes.Length));
-		}
-
-		public byte[] ToArray()
-		{
-			return mBuffer.AsSpan(0, mPosition).ToArray();
 		}
 
 		private Span<byte> Reserve(int _count)
@@ -221,11 +211,6 @@ namespace UnityEngine.Networking
 		private object mLock = new object();
 		private TcpClient mTcp;
 		private NetworkStream mStream;
-
-		public bool isConnected
-		{
-			get { return mStream != null; }
-		}
 
 		public bool Configure(ConnectionConfig _config, int _maxConnections)
 		{

@@ -51,18 +51,6 @@ namespace UnityEngine
 
 		//------------------------------------------------------------------------------
 
-		public static void Destroy(Object _object)
-		{
-			if (_object == null)
-				return;
-			EngineLoop.sToDestroy.Add(_object);
-		}
-
-		public static void Destroy(Object _object, float _seconds)
-		{
-			Destroy(_object);
-		}
-
 		public static void DestroyImmediate(Object _object)
 		{
 			if (_object == null)
@@ -113,16 +101,6 @@ namespace UnityEngine
 			go.transform.position = _position;
 			go.transform.rotation = _rotation;
 			return copy;
-		}
-
-		public static Object Instantiate(Object _original)
-		{
-			return Clone(_original, null);
-		}
-
-		public static Object Instantiate(Object _original, Transform _parent)
-		{
-			return Clone(_original, _parent);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
@@ -242,10 +220,6 @@ namespace UnityEngine
 		internal bool mIsAsset;
 		public int layer;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string _name) : this(_name, true)
 		{
 		}
@@ -328,16 +302,6 @@ namespace UnityEngine
 					return (T)(object)c;
 			}
 			return default(T);
-		}
-
-		public Component GetComponent(Type _type)
-		{
-			foreach (Component c in mComponents)
-			{
-				if (_type.IsInstanceOfType(c) && !c.mIsDestroyed)
-					return c;
-			}
-			return null;
 		}
 
 		public T[] GetComponents<T>()
@@ -432,11 +396,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return mGameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type _type)
-		{
-			return mGameObject.GetComponent(_type);
 		}
 
 		public T[] GetComponents<T>()

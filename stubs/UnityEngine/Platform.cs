@@ -163,10 +163,6 @@ namespace UnityEngine
 		{
 			Console.WriteLine("Exception: " + _exception);
 		}
-
-		public static void Assert(bool _condition)
-		{
-		}
 	}
 
 	public enum TouchPhase
@@ -253,11 +249,6 @@ namespace UnityEngine
 		public static T Load<T>(string _path) where T : Object
 		{
 			return (T)Load(_path, typeof(T));
-		}
-
-		public static Object Load(string _path)
-		{
-			return Load(_path, typeof(Object));
 		}
 
 		public static Object Load(string _path, Type _type)

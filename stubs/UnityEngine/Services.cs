@@ -1,6 +1,6 @@
 // Stand-ins for the services the game's host program hands in:
 // - the billing service (UnityEngine.Purchasing): it initialises with the products the code adds and
-//   answers every purchase unpaid (OnPurchaseFailed); only a test's own call (PayNextPurchase) makes one pay;
+//   answers every purchase unpaid (OnPurchaseFailed);
 // - the Android sign-in plug-in (AndroidJavaClass/AndroidJavaObject): its sign-in call answers with an
 //   error through the receiver's OnSignInError, as the plug-in does on failure;
 // - bare namespaces that the code names and calls nothing in: UnityEngine.SocialPlatforms.Impl, DG.Tweening.
@@ -140,14 +140,6 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		private static int sPaidPurchases;
-
-		// For a test only: the next purchase is paid and reaches ProcessPurchase with a receipt.
-		public static void PayNextPurchase()
-		{
-			sPaidPurchases++;
-		}
-
 		// Answers on the next frame, as the store does, with the products that were added.
 		public static void Initialize(IStoreListener _listener, ConfigurationBuilder _builder)
 		{
@@ -164,7 +156,6 @@ namespace UnityEngine.Purchasing
 		{
 			internal readonly ProductCollection mProducts = new ProductCollection();
 			private readonly IStoreListener mListener;
-			private int mTransactions;
 
 			internal StandInStore(IStoreListener _listener)
 			{
@@ -178,15 +169,7 @@ namespace UnityEngine.Purchasing
 
 			public void InitiatePurchase(Product _product, string _payload)
 			{
-				if (sPaidPurchases == 0)
-				{
-					EngineLoop.Post(() => mListener.OnPurchaseFailed(_product, PurchaseFailureReason.PaymentDeclined));
-					return;
-				}
-				sPaidPurchases--;
-				_product.transactionID = "T" + (++mTransactions);
-				_product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + _product.transactionID + "\",\"Payload\":\"" + _payload + "\"}";
-				EngineLoop.Post(() => mListener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = _product }));
+				EngineLoop.Post(() => mListener.OnPurchaseFailed(_product, PurchaseFailureReason.PaymentDeclined));
 			}
 
 			public void ConfirmPendingPurchase(Product _product)

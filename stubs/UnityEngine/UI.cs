@@ -11,7 +11,6 @@ namespace UnityEngine.Events
 		private readonly List<System.Action<T>> mListeners = new List<System.Action<T>>();
 
 		public void AddListener(System.Action<T> _call) { mListeners.Add(_call); }
-		public void RemoveAllListeners() { mListeners.Clear(); }
 
 		public void Invoke(T _value)
 		{
@@ -124,21 +123,10 @@ namespace UnityEngine.UI
 
 	public class Dropdown : Selectable
 	{
-		public class OptionData
-		{
-			public string text;
-
-			public OptionData(string _text)
-			{
-				text = _text;
-			}
-		}
-
 		public class DropdownEvent : UnityEvent<int>
 		{
 		}
 
-		public List<OptionData> options = new List<OptionData>();
 		public DropdownEvent onValueChanged = new DropdownEvent();
 		private int mValue;
 

@@ -19,11 +19,6 @@ namespace UnityEngine
 			get { return new Vector2(0, 0); }
 		}
 
-		public static Vector2 one
-		{
-			get { return new Vector2(1, 1); }
-		}
-
 		public float magnitude
 		{
 			get { return (float)Math.Sqrt(x * x + y * y); }
@@ -48,9 +43,7 @@ namespace UnityEngine
 
 		public static Vector2 operator +(Vector2 _a, Vector2 _b) { return new Vector2(_a.x + _b.x, _a.y + _b.y); }
 		public static Vector2 operator -(Vector2 _a, Vector2 _b) { return new Vector2(_a.x - _b.x, _a.y - _b.y); }
-		public static Vector2 operator -(Vector2 _a) { return new Vector2(-_a.x, -_a.y); }
 		public static Vector2 operator *(Vector2 _a, float _d) { return new Vector2(_a.x * _d, _a.y * _d); }
-		public static Vector2 operator *(float _d, Vector2 _a) { return new Vector2(_a.x * _d, _a.y * _d); }
 		public static Vector2 operator /(Vector2 _a, float _d) { return new Vector2(_a.x / _d, _a.y / _d); }
 		public static bool operator ==(Vector2 _a, Vector2 _b) { return _a.x == _b.x && _a.y == _b.y; }
 		public static bool operator !=(Vector2 _a, Vector2 _b) { return !(_a == _b); }
@@ -74,13 +67,6 @@ namespace UnityEngine
 			x = _x;
 			y = _y;
 			z = _z;
-		}
-
-		public Vector3(float _x, float _y)
-		{
-			x = _x;
-			y = _y;
-			z = 0;
 		}
 
 		public void Set(float _x, float _y, float _z)
@@ -123,11 +109,6 @@ namespace UnityEngine
 			return (float)(Math.Acos(Mathf.Clamp(Dot(_from, _to) / d, -1, 1)) * Mathf.Rad2Deg);
 		}
 
-		public static float Distance(Vector3 _a, Vector3 _b)
-		{
-			return (_a - _b).magnitude;
-		}
-
 		public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t)
 		{
 			_t = Mathf.Clamp01(_t);
@@ -143,7 +124,6 @@ namespace UnityEngine
 		public static Vector3 operator -(Vector3 _a, Vector3 _b) { return new Vector3(_a.x - _b.x, _a.y - _b.y, _a.z - _b.z); }
 		public static Vector3 operator -(Vector3 _a) { return new Vector3(-_a.x, -_a.y, -_a.z); }
 		public static Vector3 operator *(Vector3 _a, float _d) { return new Vector3(_a.x * _d, _a.y * _d, _a.z * _d); }
-		public static Vector3 operator *(float _d, Vector3 _a) { return new Vector3(_a.x * _d, _a.y * _d, _a.z * _d); }
 		public static Vector3 operator /(Vector3 _a, float _d) { return new Vector3(_a.x / _d, _a.y / _d, _a.z / _d); }
 		public static bool operator ==(Vector3 _a, Vector3 _b) { return (_a - _b).magnitude < 1e-5f; }
 		public static bool operator !=(Vector3 _a, Vector3 _b) { return !(_a == _b); }
@@ -180,11 +160,6 @@ namespace UnityEngine
 			return AngleAxis(_y, Vector3.up) * AngleAxis(_x, Vector3.right) * AngleAxis(_z, Vector3.forward);
 		}
 
-		public static Quaternion Euler(Vector3 _angles)
-		{
-			return Euler(_angles.x, _angles.y, _angles.z);
-		}
-
 		public static Quaternion AngleAxis(float _angle, Vector3 _axis)
 		{
 			Vector3 n = _axis.normalized;
@@ -204,11 +179,6 @@ namespace UnityEngine
 			Quaternion q = new Quaternion(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t, _a.z + (_b.z - _a.z) * _t, _a.w + (_b.w - _a.w) * _t);
 			float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
 			return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-		}
-
-		public static Quaternion Lerp(Quaternion _a, Quaternion _b, float _t)
-		{
-			return Slerp(_a, _b, _t);
 		}
 
 		public static Quaternion operator *(Quaternion _a, Quaternion _b)
@@ -266,13 +236,6 @@ namespace UnityEngine
 		public float yMin { get { return y; } }
 		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
-		public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
-		public Vector2 size { get { return new Vector2(width, height); } }
-
-		public bool Contains(Vector2 _point)
-		{
-			return _point.x >= xMin && _point.x < xMax && _point.y >= yMin && _point.y < yMax;
-		}
 	}
 
 	public struct Bounds
@@ -320,15 +283,10 @@ namespace UnityEngine
 			get { return (float)sRandom.NextDouble(); }
 		}
 
-		// Unity's int Range excludes the maximum; the float Range includes it.
+		// Unity's int Range excludes the maximum.
 		public static int Range(int _min, int _max)
 		{
 			return _max <= _min ? _min : sRandom.Next(_min, _max);
-		}
-
-		public static float Range(float _min, float _max)
-		{
-			return _min + (float)sRandom.NextDouble() * (_max - _min);
 		}
 	}
 }

@@ -271,7 +271,7 @@ namespace DOMINO.CLIENT
         public void SelectPage(GuiPage _nextPage)
         {
             ProcessInput(true);
-            if ((GameManagerClientLobby.sIsOffline || Store.Instance == null) && _nextPage.mType == EnumLobbyPage.STORE)
+            if ((GameManagerClientLobby.sIsOffline || UserInfoClient.Instance.mState == EnumLobbyState.Disconnected) && _nextPage.mType == EnumLobbyPage.STORE)
             {
                 if (mCurPage == null) // Ok of a question (GotoStore): back to its page
                 {
