@@ -96,6 +96,7 @@ namespace DOMINO.TESTS
 				Assert.Equal(otherId, rows[0].mUserInfo.mUserId);
 				Assert.Equal(LocalizeManager.GetGuiText(EnumGuiId.YOU), rows[1].mNameText.text);
 				Assert.False(tab.mNotInTournament.activeSelf);		// the game given up keeps the score at 0
+				Assert.Equal("0", GuiTopPanel.Instance.mTournamentScore.text);
 
 				tab.OnUserInfo(rows[0]);
 				Assert.True(EngineRun.RunUntil(() => GuiPageAddDeleteFriend.Instance.mIsSelected));

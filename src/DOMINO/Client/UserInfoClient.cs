@@ -274,6 +274,10 @@ namespace DOMINO.CLIENT
                 if (mTournamentId == GameManager.sTournamentId)
                 {
                     mTournamentScore -= 20;
+                    if (mTournamentScore < 0)
+                    {
+                        mTournamentScore = 0;
+                    }
                 }
 
                 mLevelScore -= 20;
