@@ -5,7 +5,8 @@
 // hands its events to the in-process client, so GameServerGame runs the same round loop and writes the
 // events in the layouts of src/Assets/Scripts/PuzzleLike/_client/Game/ConnectionGameClient.cs instead.
 // A game's end goes back to the lobby (LobbyServer.GameEnd: 910), and so does giving up (923).
-// The setting DOMINO_SERVER_FAST=1 runs the games' clock ten times faster (for tests).
+// The setting DOMINO_SERVER_FAST=1 runs the games' clock ten times faster (for tests), but for the pause
+// between rounds, which keeps its length. A seat's client that joins a game under way gets the game (963).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -186,6 +187,62 @@ namespace DOMINO.SERVER
 			return false;
 		}
 
+		// 963 to a seat whose client joins the game under way, in the layout of GameDominoClient.ReadGameSnap: the state,
+		// each seat's domino count (the seat's own hand with it), the rules as their Read takes them, the current seat
+		// and its time left
+		public void SendSnap(int _seat)
+		{
+			mWriter.StartMessage(EnumNetworkGameMessageCode.GameSnap);
+			mWriter.Write((int)mState);
+			for (int i = 0; i < mPattern.mNumPlayers; i++)
+			{
+				DominoDeck deck = mPlayers[i].mDeck;
+				mWriter.Write(deck.mDominoCount);
+				if (i == _seat && deck.mDominoCount > 0)
+				{
+					WriteDeck(deck);
+				}
+			}
+			mWriter.Write(mRules.mTableDominosCount);
+			for (int i = 0; i < mRules.mTableDominosCount; i++)
+			{
+				TableDomino domino = mRules.mTableDominos[i];
+				mWriter.Write(domino.mDominoValue1);
+				mWriter.Write(domino.mDominoValue2);
+				mWriter.Write(domino.mTableEnd);
+			}
+			if (mRules is GameRules_PHONE_TWO_TEAMS)
+			{
+				// the cross's id, then each team's score of this round (GetRoundScore adds it to the last round's)
+				TableDomino cross = mRules.GetRealCross();
+				mWriter.Write(cross == null ? -1 : cross.mIdInArray);
+				for (int t = 0; t < 2; t++)
+				{
+					int recorded, remembered, recordedEnd;
+					bool isFish;
+					mRules.GetRoundScore(t, out recorded, out remembered);
+					mRules.GetRoundEndScore(t, out recordedEnd, out remembered, out isFish);
+					mWriter.Write(recorded - recordedEnd);
+				}
+			}
+			mWriter.Write(mRules.mScoreHistoryCount);
+			for (int i = 0; i < mRules.mScoreHistoryCount; i++)
+			{
+				for (int t = 0; t < 2; t++)
+				{
+					RoundScore score = mRules.mTeams[t].mScoreHistory[i];
+					mWriter.Write(score.mIsFish);
+					mWriter.Write(score.mScoreRecorded);
+					mWriter.Write(score.mScoreRemembered);
+				}
+			}
+			mWriter.Write(mRules.mStartDominoValue1);
+			mWriter.Write(mRules.mStartDominoValue2);
+			mWriter.Write(mCurPlayer.mIdInGame);
+			mWriter.Write((int)(mUpdateEndTime - GameManager.sMilliseconds));
+			Send(_seat);
+		}
+
 		// 988 to the seat that says it is awake again
 		public void SendIsNotAwake(int _seat)
 		{
@@ -275,7 +332,7 @@ namespace DOMINO.SERVER
 			}
 			else
 			{
-				mUpdateEndTime = GameManager.sMilliseconds + NetworkableConfig.TimeBetweenRounds + sPlayerExtraPeriod;
+				mUpdateEndTime = GameManager.sMilliseconds + (NetworkableConfig.TimeBetweenRounds + sPlayerExtraPeriod) * GameServer.sTimeScale;
 				mState = EnumGameState.BETWEEN_ROUNDS;
 			}
 
@@ -360,14 +417,14 @@ namespace DOMINO.SERVER
 		private NetworkWriter mWriter = new NetworkWriter();
 		private Dictionary<int, GameServerGame> mGames = new Dictionary<int, GameServerGame>();
 		private Stopwatch mClock = new Stopwatch();
-		private int mTimeScale;
+		public static int sTimeScale;
 
 		//------------------------------------------------------------
 		public GameServer(int _port, LobbyServer _lobby)
 		{
 			mPort = _port;
 			mLobby = _lobby;
-			mTimeScale = Environment.GetEnvironmentVariable("DOMINO_SERVER_FAST") == "1" ? 10 : 1;
+			sTimeScale = Environment.GetEnvironmentVariable("DOMINO_SERVER_FAST") == "1" ? 10 : 1;
 			// the patterns that the rules take (GameManager.Awake makes them in the client)
 			for (int i = 0; i < GameManager.sGamePatterns.Length; i++)
 			{
@@ -397,7 +454,7 @@ namespace DOMINO.SERVER
 			{
 				lock (mLock)
 				{
-					GameManager.sMilliseconds = mClock.ElapsedMilliseconds * mTimeScale;
+					GameManager.sMilliseconds = mClock.ElapsedMilliseconds * sTimeScale;
 					foreach (GameServerGame game in mGames.Values)
 					{
 						if (game.UpdateNetwork() && game.IsEnded())
@@ -519,7 +576,7 @@ namespace DOMINO.SERVER
 		}
 
 		// 967: the client names its game (909's id in the lobby and secure from 905) and seat; all seats
-		// ready -> the first GameStart; an unknown game -> 901 ERROR_BAD_GAME
+		// ready -> the first GameStart; a game under way -> 963 to the seat; an unknown game -> 901 ERROR_BAD_GAME
 		private void CmdGameUserReady(GameServerSession _session, NetworkReader _r)
 		{
 			int userId = _r.ReadInt32();
@@ -554,6 +611,10 @@ namespace DOMINO.SERVER
 			if (game.UserReady(player, _session.mStream))
 			{
 				game.StartRound(true);
+			}
+			else if (game.mState == EnumGameState.START || game.mState == EnumGameState.BETWEEN_ROUNDS)
+			{
+				game.SendSnap(idInGame);
 			}
 		}
 

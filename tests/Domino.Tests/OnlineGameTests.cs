@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using DOMINO.CLIENT;
 using DOMINO.EXAMPLE;
 using Xunit;
@@ -72,7 +74,53 @@ namespace DOMINO.TESTS
 			}
 		}
 
+		// Back into the game under way: the client's connection drops and the program starts again with its PlayerPrefs;
+		// the sign-in brings it back to its game (904, 932, 909) and the game server sends the game (963): the hand and
+		// the table as they were, and the user steps on.
+		[Fact]
+		public void GameUnderWayComesBackAfterARestart()
+		{
+			using (EngineRun.StartServers(true))
+			{
+				string prefs = Path.GetTempFileName();
+				EngineRun.SignInAsGuest(prefs);
+				WaitForGame(EnumGameType.PHONE_1_VS_1);
+				Program.Execute("Toggle.set_isOn true");
+				Step();
+				Assert.True(EngineRun.RunUntil(() => Dominoes() != "", 30));
+				GameDominoClient game = GameDominoClient.Instance;
+				string dominoes = Dominoes();
+				int hand = game.mPlayerMy.mDeck.mDominoCount, table = game.mRules.mTableDominosCount;
+
+				EngineRun.Start(prefs);
+				Assert.True(EngineRun.RunUntil(() => GameDominoClient.Instance != game && Dominoes() != "", 30));
+				Assert.Equal(dominoes, Dominoes());
+				Assert.Equal(hand, GameDominoClient.Instance.mPlayerMy.mDeck.mDominoCount);
+				Assert.Equal(table, GameDominoClient.Instance.mRules.mTableDominosCount);
+				Step();
+			}
+		}
+
 		//------------------------------------------------------------------------------
+
+		// The clickable dominoes, as `screen` lists them.
+		private static string Dominoes()
+		{
+			return string.Join(" ", Array.FindAll(Program.ScreenText().Split('\n'), _l => _l.Contains(": domino")));
+		}
+
+		// The user's step: the first clickable domino, then the first table end if it asks for one.
+		private static void Step()
+		{
+			Assert.True(EngineRun.RunUntil(() => Dominoes() != "", 30));
+			int hand = GameDominoClient.Instance.mPlayerMy.mDeck.mDominoCount;
+			Program.Execute("click 0");
+			if (Program.ScreenText().Contains("click 0: table end"))
+			{
+				Program.Execute("click 0");
+			}
+			Assert.True(EngineRun.RunUntil(() => GameDominoClient.Instance.mPlayerMy.mDeck.mDominoCount < hand));
+		}
 
 		// The random game of _type for a ticket: its wait page (906).
 		private static void WaitForGame(EnumGameType _type)
