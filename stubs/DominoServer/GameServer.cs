@@ -239,7 +239,7 @@ namespace DOMINO.SERVER
 			mWriter.Write(mRules.mStartDominoValue1);
 			mWriter.Write(mRules.mStartDominoValue2);
 			mWriter.Write(mCurPlayer.mIdInGame);
-			mWriter.Write((int)(mUpdateEndTime - GameManager.sMilliseconds));
+			mWriter.Write((int)((mUpdateEndTime - GameManager.sMilliseconds) / GameServer.sTimeScale));
 			Send(_seat);
 		}
 
