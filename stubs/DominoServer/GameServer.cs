@@ -228,19 +228,25 @@ namespace DOMINO.SERVER
 			mWriter.Write(mRules.mScoreHistoryCount);
 			for (int i = 0; i < mRules.mScoreHistoryCount; i++)
 			{
-				for (int t = 0; t < 2; t++)
-				{
-					RoundScore score = mRules.mTeams[t].mScoreHistory[i];
-					mWriter.Write(score.mIsFish);
-					mWriter.Write(score.mScoreRecorded);
-					mWriter.Write(score.mScoreRemembered);
-				}
+				WriteRoundScore(i);
 			}
 			mWriter.Write(mRules.mStartDominoValue1);
 			mWriter.Write(mRules.mStartDominoValue2);
 			mWriter.Write(mCurPlayer.mIdInGame);
 			mWriter.Write((int)((mUpdateEndTime - GameManager.sMilliseconds) / GameServer.sTimeScale));
 			Send(_seat);
+		}
+
+		// each team's score of the round _id of the history
+		private void WriteRoundScore(int _id)
+		{
+			for (int t = 0; t < 2; t++)
+			{
+				RoundScore score = mRules.mTeams[t].mScoreHistory[_id];
+				mWriter.Write(score.mIsFish);
+				mWriter.Write(score.mScoreRecorded);
+				mWriter.Write(score.mScoreRemembered);
+			}
 		}
 
 		// 988 to the seat that says it is awake again
@@ -337,14 +343,7 @@ namespace DOMINO.SERVER
 			}
 
 			mWriter.Write(isGameEnd);
-			int id = mRules.mScoreHistoryCount - 1;
-			for (int t = 0; t < 2; t++)
-			{
-				RoundScore score = mRules.mTeams[t].mScoreHistory[id];
-				mWriter.Write(score.mIsFish);
-				mWriter.Write(score.mScoreRecorded);
-				mWriter.Write(score.mScoreRemembered);
-			}
+			WriteRoundScore(mRules.mScoreHistoryCount - 1);
 			mWriter.Write(mRules.mStartDominoValue1);
 			mWriter.Write(mRules.mStartDominoValue2);
 			SendAll();
