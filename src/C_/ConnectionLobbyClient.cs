@@ -96,6 +96,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 		UnregisterHandler (901);
 		UnregisterHandler (904);
+		UnregisterHandler (925);
 		UnregisterHandler (905);
 		UnregisterHandler (906);
 		UnregisterHandler (907);
@@ -847,8 +848,13 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 		while ((_id = r.ReadInt32 ())>=0) {
 			_count++;
 			GuiGameInfoPrefab _item = GuiPageStatistic.Instance.mPersonalTab.GetGamePrefab (_id);
-			if (_item == null)
+			if (_item == null) {
+				// the record's other fields: 8 ints and a bool
+				for (int i = 0; i < 8; i++)
+					r.ReadInt32 ();
+				r.ReadBoolean ();
 				continue;
+			}
 			int _duration = r.ReadInt32();
 			_item.mId = _id;
 			_item.mDuration = _duration;

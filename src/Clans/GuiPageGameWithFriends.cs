@@ -66,7 +66,7 @@ namespace DOMINO.CLIENT
         //---------------------------------------------------------------------
         public sealed override string InfoAssetName()
         {
-            switch (mGameInfo.mGameId)
+            switch (mGameInfo.mPattern.mTypeId)
             {
                 case GameRandomType.WITH_BOTS:
                 case GameRandomType.WITHOUT_BOTS:
@@ -386,9 +386,9 @@ namespace DOMINO.CLIENT
                 base.Select(mPrevPage);
             }
 
-            foreach (var friend in mFriends)
+            foreach (var friend in mActiveFriends)
             {
-                if (friend.mInfo.mUserId == _userId || friend.mInfo.mUserId == -_userId)
+                if (friend != null && (friend.mInfo.mUserId == _userId || friend.mInfo.mUserId == -_userId))
                 {
                     friend.SetupOnline(true);
                     friend.Ready(true);
@@ -450,9 +450,9 @@ namespace DOMINO.CLIENT
         {
             mIsCanceled = true;
 
-            foreach (var friend in mFriends)
+            foreach (var friend in mActiveFriends)
             {
-                if(friend.mInfo.mUserId == _cancelerId || friend.mInfo.mUserId == -_cancelerId)
+                if(friend != null && (friend.mInfo.mUserId == _cancelerId || friend.mInfo.mUserId == -_cancelerId))
                 {
                     friend.Cancel();
                     break;

@@ -104,7 +104,15 @@ namespace DOMINO.CLIENT
         //---------------------------------------------------------------------
         public sealed override void OnEscPressed()
         {
-            SelectPrevPage();
+            if (mOnCancelNotButton == null)
+            {
+                SelectPrevPage();
+            }
+            else
+            {
+                Unselect(true);
+                mOnCancelNotButton();
+            }
         }
 
     }

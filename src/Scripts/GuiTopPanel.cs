@@ -124,6 +124,7 @@ namespace DOMINO.CLIENT
             WWW www = new WWW(url);
             while (!www.isDone) yield return null;
             Texture2D avatar = www.texture;
+            www.Dispose();
             if (avatar == null) yield break;
             mPrefab.SetAvatar(Sprite.Create(avatar, new Rect (0, 0, avatar.width, avatar.height), new Vector2 (0.5f, 0.5f)));
         }

@@ -98,6 +98,18 @@ namespace DOMINO.TESTS
 				Assert.False(tab.mNotInTournament.activeSelf);		// the game given up keeps the score at 0
 				Assert.Equal("0", GuiTopPanel.Instance.mTournamentScore.text);
 
+				// a row loaded upward above the first place: the places count again from 1; then the user's score
+				// passes the row above, with rows on both sides: the list keeps its links
+				TournamentUserInfo top = TournamentUser(otherId + 1000, 5), bottom = TournamentUser(otherId + 1001, 0);
+				TournamentUserInfo other = rows[0].mUserInfo, me = rows[1].mUserInfo;
+				GuiPageStatistic.Instance.AddTournamentUser(GameManager.sTournamentId, top, false);
+				GuiPageStatistic.Instance.AddTournamentUser(GameManager.sTournamentId, bottom, true);
+				Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { top.mPlace, other.mPlace, me.mPlace, bottom.mPlace });
+				me.mScore = 1;
+				GuiPageStatistic.Instance.UpdateTournamentUser(GameManager.sTournamentId, me);
+				Assert.True(EngineRun.RunUntil(() => me.mPlace == 2));
+				Assert.Equal(new[] { me, other, bottom, other }, new[] { top.mNext, me.mNext, other.mNext, bottom.mPrev });
+
 				tab.OnUserInfo(rows[0]);
 				Assert.True(EngineRun.RunUntil(() => GuiPageAddDeleteFriend.Instance.mIsSelected));
 				Assert.Equal(otherId.ToString(), GuiPageAddDeleteFriend.Instance.mFriendPrefab.mUserIdText.text);
@@ -111,6 +123,16 @@ namespace DOMINO.TESTS
 		}
 
 		//------------------------------------------------------------------------------
+
+		// A row of the tournament table, as 983 brings it.
+		private static TournamentUserInfo TournamentUser(int _userId, float _score)
+		{
+			TournamentUserInfo user = GuiPageStatistic.GetUserInfo();
+			user.mUserId = _userId;
+			user.mName = "Player";
+			user.mScore = _score;
+			return user;
+		}
 
 		// The tournament event's button, confirmed: the games page comes back with the tournament on.
 		private static void TakePartInTournament()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using DOMINO.CLIENT;
 using DOMINO.EXAMPLE;
 using Xunit;
@@ -15,7 +16,7 @@ namespace DOMINO.TESTS
 	{
 		// Job 6: an empty field or one's own id gives the message and sends nothing; a player found by id (939)
 		// is added (940), comes back with the next sign-in (938, 945) with name, level and online state, and is
-		// deleted (941) for good.
+		// deleted (941) for good; a list whose first row is scrolled out is checked again after its last row goes.
 		[Fact]
 		public void FriendIsFoundAddedListedAndDeleted()
 		{
@@ -24,6 +25,8 @@ namespace DOMINO.TESTS
 			{
 				EngineRun.SignInAsGuest();
 				int friendId = UserInfoClient.Instance.mUserId;
+				EngineRun.SignInAsGuest();
+				int secondId = UserInfoClient.Instance.mUserId;
 				EngineRun.SignInAsGuest(prefs);
 				Program.Execute("GuiManager.SelectPage FRIENDS");
 				GuiManager.Instance.ResetInfoPanel();
@@ -67,12 +70,26 @@ namespace DOMINO.TESTS
 				UserInfoClient.OnFriendsLoaded -= onLoaded;
 				Assert.True(isReady);
 				Assert.Empty(UserInfoClient.Instance.mFriends);
+
+				// two friends, the first scrolled out of the list: the last one is deleted and the list checked again
+				Program.Execute("GuiManager.SelectPage FRIENDS");
+				AddFriend(friendId.ToString());
+				AddFriend(secondId.ToString());
+				FriendPrefab[] rows = GuiPageFriends.Instance.mFriendsList.GetComponentsInChildren<FriendPrefab>();
+				rows[0].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 1000);
+				GuiPageFriends.Instance.OnCheckFriends();
+				Program.Execute("GuiPageFriends.OnSelectFriend 1");
+				Program.Execute("GuiPageAddDeleteFriend.OnDeleteFriendConfirm");
+				Program.Execute("GuiPageOkCancel.Ok");
+				GuiPageFriends.Instance.OnCheckFriends();
+				Assert.Equal(new[] { friendId }, UserInfoClient.Instance.mFriends.Keys);
 			}
 		}
 
 		// Job 7: the player cancels before the friend answers (944; 920 to the friend still invited), the friend
 		// declines the next invitation (944; 920 to the player waiting), then accepts the third one (917, 943/919)
-		// and the game starts for both (905, 909, the game server's deal).
+		// and the game starts for both (905, 909, the game server's deal). The page's info is the game type's rules;
+		// the friend's answers mark the friend's shown place, not a hidden one left by an earlier game.
 		[Fact]
 		public void GameWithAFriendIsCancelledByEitherThenStartsForBoth()
 		{
@@ -87,10 +104,7 @@ namespace DOMINO.TESTS
 				Assert.True(friend.Shows("Title: " + LocalizeManager.GetGuiText(EnumGuiId.PAGE_GAME_RANDOM)));
 				string friendId = Array.Find(File.ReadAllLines(friendPrefs), _line => _line.StartsWith("Id\t")).Substring(3);
 				Program.Execute("GuiManager.SelectPage FRIENDS");
-				Program.Execute("input 0 " + friendId);
-				Program.Execute("GuiPageFriends.OnFindFriend 0");
-				Assert.True(EngineRun.RunUntil(() => GuiPageAddDeleteFriend.Instance.mIsSelected));
-				Program.Execute("GuiPageAddDeleteFriend.OnAddFriend");
+				AddFriend(friendId);
 
 				InviteFriend();
 				friend.Type("GuiManager.ResetInfoPanel");	// the events' messages would come first
@@ -103,7 +117,12 @@ namespace DOMINO.TESTS
 				friend.Type("GuiPageGameWithFriends.OnCancelGame");
 				Assert.True(friend.Shows("Title: " + LocalizeManager.GetGuiText(EnumGuiId.PAGE_GAME_RANDOM)));
 
+				GuiPageGameWithFriends.Instance.mFriends[1].mInfo.mUserId = int.Parse(friendId);	// the hidden slot, as an earlier game of four leaves it
 				InviteFriend();
+				Program.Execute("GuiWindow.OnInfo");
+				Assert.Equal(LocalizeManager.LoadInfoAssets("rules_rus_"), GuiPageOk.Instance.mMessage.text);
+				Program.Execute("GuiPageOk.SelectPrevPage");
+				Assert.True(GuiPageGameWithFriends.Instance.mIsSelected);
 				Assert.True(friend.Shows(invitation));
 				friend.Type("GuiPageGameWithFriends.OnCancelGame");
 				friend.Type("GuiPageOkCancel.Ok");
@@ -118,6 +137,7 @@ namespace DOMINO.TESTS
 				friend.Type("GuiManager.StartGame true");
 				Assert.True(EngineRun.RunUntil(() => GameDominoClient.Instance.mPlayerMy != null && GameDominoClient.Instance.mPlayerMy.mDeck != null, 20));
 				Assert.True(GameDominoClient.Instance.mIsWithFriends);
+				Assert.True(GuiPageGameWithFriends.Instance.mFriends[3].mReady.activeSelf);
 				Assert.Equal(friendId, GameDominoClient.Instance.mPlayers[1].mInfo.mUserId.ToString());
 				Assert.Same(GuiPageGameWithFriends.Instance.mFriends[3].mInfo, GameDominoClient.Instance.mPlayers[1].mInfo);
 				Assert.True(friend.Shows("ScoreMy: 0"));
@@ -125,6 +145,15 @@ namespace DOMINO.TESTS
 		}
 
 		//------------------------------------------------------------------------------
+
+		// The player of _id found and added from the friends page.
+		private static void AddFriend(string _id)
+		{
+			Program.Execute("input 0 " + _id);
+			Program.Execute("GuiPageFriends.OnFindFriend 0");
+			Assert.True(EngineRun.RunUntil(() => GuiPageAddDeleteFriend.Instance.mIsSelected));
+			Program.Execute("GuiPageAddDeleteFriend.OnAddFriend");
+		}
 
 		// A start with the account saved in _prefs.
 		private static void SignInAgain(string _prefs)

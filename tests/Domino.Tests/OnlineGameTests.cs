@@ -26,6 +26,12 @@ namespace DOMINO.TESTS
 				Assert.True(EngineRun.PlayToGameEnd(40));
 				Assert.Equal(tickets - 1, UserInfoClient.Instance.mTickets);
 
+				// the bot could not step and the user's step came within the second: the user's turn stays shown
+				GuiPlayer my = GameDominoClient.Instance.mPlayerMy.mGui;
+				GuiManager.Instance.PlayerStepCanNot(Array.Find(GameDominoClient.Instance.mPlayers, _p => _p.mGui != my).mGui);
+				GuiManager.Instance.PlayerStepPrepare(null, my, 30000);
+				Assert.False(EngineRun.RunUntil(() => !my.mProgressBar.gameObject.activeSelf, 2));
+
 				Program.Execute("GuiManager.OnCapitulate");
 				Assert.True(EngineRun.RunUntil(() => GuiPageGames.Instance.mIsSelected));
 				Assert.Equal(EnumLobbyState.LogedIn, UserInfoClient.Instance.mState);

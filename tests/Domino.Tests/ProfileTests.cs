@@ -54,8 +54,8 @@ namespace DOMINO.TESTS
 			}
 		}
 
-		// Job 11: a guest is asked to sign first, then the store lists the products with the billing's prices;
-		// the billing answers a purchase unpaid and the store shows its error.
+		// Job 11: a guest is asked to sign first (escape leaves it for the games page), then the store lists the
+		// products with the billing's prices; the billing answers a purchase unpaid and the store shows its error.
 		[Fact]
 		public void StoreListsPricesAndAnUnpaidPurchaseShowsTheError()
 		{
@@ -63,6 +63,10 @@ namespace DOMINO.TESTS
 			{
 				EngineRun.SignInAsGuest();
 				Assert.True(EngineRun.RunUntil(() => Store.Instance.IsInitialized()));
+				Program.Execute("GuiManager.SelectPage PROFILE");
+				Program.Execute("GuiManager.GotoStore");
+				Program.Execute("GuiPageOkCancel.OnEscPressed");		// the question's own cancel: the games page
+				Assert.True(GuiPageGames.Instance.mIsSelected);
 				Program.Execute("GuiManager.GotoStore");
 				Assert.Equal(LocalizeManager.GetGuiText(EnumGuiId.STORE_NOT_SIGNED), GuiPageOkCancel.Instance.mMessage.text);
 				Program.Execute("GuiPageOkCancel.Ok");

@@ -25,7 +25,7 @@ namespace DOMINO
 
             mStartDominoValue1 = -1;
 
-            var playerId = (mScoreHistoryCount == 0) ? (int)(RandomGenerator.Get() * (mPattern.mNumPlayers - 1)) : mPattern.GetNextPlayerId(mStartPlayer.mIdInGame);
+            var playerId = (mScoreHistoryCount == 0) ? RandomGenerator.Range(0, mPattern.mNumPlayers) : mPattern.GetNextPlayerId(mStartPlayer.mIdInGame);
             mStartPlayer = _players[playerId];
         }
 

@@ -252,8 +252,8 @@ namespace DOMINO
                 return -1;
             }
 
-            _value1 = curInfo.mCount << 1 + mDeck.mDominoInfo[endId].mCount;
-            _value2 = curInfo2.mCount << 1 + mDeck.mDominoInfo[endId2].mCount;
+            _value1 = (curInfo.mCount << 1) + mDeck.mDominoInfo[endId].mCount;
+            _value2 = (curInfo2.mCount << 1) + mDeck.mDominoInfo[endId2].mCount;
             if (mPattern.mIsPaired)
             {
                 _value1 += (infoPartner[endId].mCount << 1);
@@ -291,7 +291,7 @@ namespace DOMINO
                         }
 
                     curInfo = info[i1];
-                    curValue = curInfo.mCount << 1 + mDeck.mDominoInfo[i1].mCount;
+                    curValue = (curInfo.mCount << 1) + mDeck.mDominoInfo[i1].mCount;
                     if (mPattern.mIsPaired)
                         curValue += (infoPartner[i1].mCount << 1);
 
@@ -356,7 +356,7 @@ namespace DOMINO
                         continue;
                     }
 
-                curValue2 = curInfo.mCount << 1 + mDeck.mDominoInfo[i2].mCount;
+                curValue2 = (curInfo.mCount << 1) + mDeck.mDominoInfo[i2].mCount;
                 if (mPattern.mIsPaired)
                     curValue2 += (infoPartner[i2].mCount << 1);
 

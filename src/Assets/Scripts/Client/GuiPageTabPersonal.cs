@@ -72,9 +72,9 @@ namespace DOMINO.CLIENT
             }
             else
             {
-                mIsGamesLoading = true;
                 if (UserInfoClient.sLobbyConnectionClient != null)
                 {
+                    mIsGamesLoading = true;
                     UserInfoClient.sLobbyConnectionClient.SendGamesInfo(mFirstGameInfo.mId, false);
                 }
             }

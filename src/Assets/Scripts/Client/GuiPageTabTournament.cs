@@ -143,6 +143,14 @@ namespace DOMINO.CLIENT
 		{
 			_next.mPrev = _prev.mPrev;
 			_prev.mNext = _next.mNext;
+			if (_next.mPrev != null)
+			{
+				_next.mPrev.mNext = _next;
+			}
+			if (_prev.mNext != null)
+			{
+				_prev.mNext.mPrev = _prev;
+			}
 			
 			_prev.mPrev = _next;
 			_next.mNext = _prev;
@@ -424,17 +432,17 @@ namespace DOMINO.CLIENT
 				
 				if (_userInfo.mPlace < 1)
 				{
-					// renumber all ranks
+					// renumber all ranks (the new one is set up below)
 					int place = 1;
-					_userInfo = mFirstUser;
-					while (_userInfo != null)
+					TournamentUserInfo user = mFirstUser;
+					while (user != null)
 					{
-						_userInfo.mPlace = place++;
-						if (_userInfo.mPrefab != null)
+						user.mPlace = place++;
+						if (user.mPrefab != null && user != _userInfo)
 						{
-							_userInfo.mPrefab.Setup();
+							user.mPrefab.Setup();
 						}
-						_userInfo = _userInfo.mNext;
+						user = user.mNext;
 					}
 				}
 			}

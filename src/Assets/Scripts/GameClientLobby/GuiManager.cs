@@ -665,13 +665,13 @@ namespace DOMINO.CLIENT
 
             mGuiPlayerCur.Select(null);
             mGuiPlayerCur.mMessage.Show(EnumGuiId.PLAYER_NO_STEP, 3f);
-            StartCoroutine(CommandStepCanNotFinish());
+            StartCoroutine(CommandStepCanNotFinish(_player));
         }
 
-        IEnumerator CommandStepCanNotFinish()
+        IEnumerator CommandStepCanNotFinish(GuiPlayer _player)
         {
             yield return new WaitForSeconds(1);
-            if (mGuiPlayerCur != null)
+            if (mGuiPlayerCur == _player)
             {
                 mGuiPlayerCur.Unselect();
                 mGuiPlayerCur = null;
@@ -769,7 +769,10 @@ namespace DOMINO.CLIENT
 
         public void OnDominoStep()
         {
-            mAudioSource.PlayOneShot(mSoundDominoStep[RandomGenerator.Range(0, mSoundDominoStep.Length)]);
+            if (mIsSoundOn)
+            {
+                mAudioSource.PlayOneShot(mSoundDominoStep[RandomGenerator.Range(0, mSoundDominoStep.Length)]);
+            }
         }
 
         public void OnVibrate()

@@ -176,11 +176,12 @@ namespace DOMINO.CLIENT
                         start.y = (texture.height - NetworkableConfig.AvatarSize) * 0.5f;
                     else if (texture.height < NetworkableConfig.AvatarSize)
                         size.y = texture.height;
-                    mCurFriendWaitAvatar.SetAvatar(Sprite.Create(texture, new Rect(start.x, start.y, size.x, size.y), size * 0.5f));
+                    mCurFriendWaitAvatar.SetAvatar(Sprite.Create(texture, new Rect(start.x, start.y, size.x, size.y), new Vector2(0.5f, 0.5f)));
                 }
                 else
                     mCurFriendWaitAvatar.SetAvatar(null);
                 mCurFriendWaitAvatar = null;
+                mCurFriendWaitAvatarWWW.Dispose();
                 mCurFriendWaitAvatarWWW = null;
             }
         }

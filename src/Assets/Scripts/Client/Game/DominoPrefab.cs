@@ -173,6 +173,7 @@ namespace DOMINO.CLIENT
 
         public void FaceUp(Quaternion _rot, float _start = 0)
         {
+            mGotoTableOrHand = 0;
             mStartTime = GameManager.sSeconds + _start;
             mSpeed = 1.2f;
             mHeight = 0.6f;

@@ -468,6 +468,11 @@ namespace DOMINO.CLIENT
 				DestroyImmediate(playerInfo.mPrefab.gameObject);
 			}
 			UserInfoClient.Instance.RemoveFriend(_friendId);
+			// the friends after the removed one move up one place in the list
+			if (mFirstVisibleFriend > 0)
+			{
+				mFirstVisibleFriend--;
+			}
 			GuiManager.Instance.ShowInfoPanel(EnumGuiId.FRIEND_REMOVED);
 			if (UserInfoClient.sLobbyConnectionClient != null)
 			{

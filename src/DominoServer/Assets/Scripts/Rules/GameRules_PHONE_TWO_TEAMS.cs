@@ -619,7 +619,8 @@ namespace DOMINO
 			if (isFirst)
 			{
 				mIsRealCross = isDouble;
-				mRealCrossId = _tableDomino.mIdInArray;
+				if (isDouble)
+					mRealCrossId = _tableDomino.mIdInArray;
 				mTableEnds [0] = _value1;
 				mTableEnds [1] = _value2;
 				if (isDouble)
@@ -793,6 +794,7 @@ namespace DOMINO
 					mTableEnds [2] = value1;
                     mTableEnds [3] = value1;
 					mEndScores [0] = mEndScores [1] = value1 + value2;
+					mEndIsCleft [0] = mEndIsCleft [1] = mEndIsCleft [2] = mEndIsCleft [3] = true;
 				}
 				else
 				{
@@ -834,6 +836,7 @@ namespace DOMINO
 					}
 				}
 					
+				mEndIsCleft [tableEnd] = isDouble;
 				if (isDouble)
 				{
 					mEndScores [tableEnd] = value1 + value2;
@@ -1294,9 +1297,9 @@ namespace DOMINO
                                      infoStepUsed.mPairs[valueUsed]))
                                     continue;
                             }
-                            
-							hasStep = true;
 						}
+                            
+						hasStep = true;
 					}
 				}
 			}

@@ -21,6 +21,10 @@ namespace DOMINO.CLIENT
             GameManagerClientLobby.OnDominoesInfoUpdated += new GameManagerClientLobby.OnInfoUpdatedHandler(OnDominoesInfoUpdated);
             OnDominoesInfoUpdated();
         }
+        void OnDestroy()
+        {
+            GameManagerClientLobby.OnDominoesInfoUpdated -= new GameManagerClientLobby.OnInfoUpdatedHandler(OnDominoesInfoUpdated);
+        }
         public void OnTournamentChanged(bool _isActive)
         {
             if (mTournament == null)

@@ -25,6 +25,10 @@ namespace DOMINO.CLIENT
             GameManagerClientLobby.OnDominoesInfoUpdated += new GameManagerClientLobby.OnInfoUpdatedHandler(OnGamesInfoChanged);
             OnGamesInfoChanged();
         }
+        void OnDestroy()
+        {
+            GameManagerClientLobby.OnDominoesInfoUpdated -= new GameManagerClientLobby.OnInfoUpdatedHandler(OnGamesInfoChanged);
+        }
         public void OnGamesInfoChanged()
         {
             if (mIsWithFriends)
