@@ -26,7 +26,9 @@ namespace DOMINO.TESTS
 				Assert.True(EngineRun.PlayToGameEnd(40));
 				Assert.Equal(tickets - 1, UserInfoClient.Instance.mTickets);
 
-				// the bot could not step and the user's step came within the second: the user's turn stays shown
+				// the game's own one-second waits pass; then the bot could not step and the user's step came within the second:
+				// the user's turn stays shown
+				EngineRun.RunUntil(() => false, 1.5);
 				GuiPlayer my = GameDominoClient.Instance.mPlayerMy.mGui;
 				GuiManager.Instance.PlayerStepCanNot(Array.Find(GameDominoClient.Instance.mPlayers, _p => _p.mGui != my).mGui);
 				GuiManager.Instance.PlayerStepPrepare(null, my, 30000);
