@@ -80,7 +80,7 @@ namespace DOMINO.CLIENT
 		/// </summary>
 		public void SortEvents()
 		{
-			int num = 0;
+			int count = 0;
 			GuiEvent ev, earlyEvent;
 			bool hasEvent = false;
 			for (int i = 0; i < mEvents.Length; i++)
@@ -94,15 +94,15 @@ namespace DOMINO.CLIENT
 				{
 					hasEvent = true;
 				}
-				mSortedEvents[num++] = ev;
+				mSortedEvents[count++] = ev;
 			}
 			mHasEvents.SetActive(hasEvent);
 			int index = 0;
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				index = -1;
 				earlyEvent = null;
-				for (int j = i; j < num; j++)
+				for (int j = i; j < count; j++)
 				{
 					ev = mSortedEvents[j];
 					if (ev.mIsActive)
