@@ -429,7 +429,7 @@ namespace DOMINO.CLIENT
 				GuiManager.Instance.ShowMessage(EnumGuiId.FRIEND_ALLREADY_EXIST, new string[] { friendId.ToString() });
 				return;
 			}
-			if (friendId < 100000 || friendId == UserInfoClient.Instance.mUserId)
+			if (friendId < NetworkableConfig.UserMinId || friendId == UserInfoClient.Instance.mUserId)
 			{
 				GuiManager.Instance.ShowMessage(EnumWordsId.ERROR_BAD_FRIEND_ID);
 				return;
