@@ -59,8 +59,8 @@ namespace DOMINO.CLIENT
 
             if (GuiManager.Instance.mGameStarterIsWithFriend ||
                 GuiManager.Instance.mGameStarterType == 8 ||
-                GuiManager.Instance.mGameStarterType == 6 ||
-                GuiManager.Instance.mGameStarterType == 7
+                GuiManager.Instance.mGameStarterType == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_EUR ||
+                GuiManager.Instance.mGameStarterType == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_RUS
                 )
             {
                 mWin.SetActive(false);
