@@ -34,12 +34,12 @@ namespace DOMINO.CLIENT
             if (mIsWithFriends)
                 return;
 
-            GamePattern _pattern = GameManager.sGamePatterns[(int)mPatternType];
+            GamePattern pattern = GameManager.sGamePatterns[(int)mPatternType];
             if (mPlayedUsers != null)
-                mPlayedUsers.text = _pattern.mInfoPlayedCount.ToString();
+                mPlayedUsers.text = pattern.mInfoPlayedCount.ToString();
 
             if (mWaitTime != null)
-                mWaitTime.text = GameManagerClientLobby.GameWaitTimeString(_pattern.mInfoWaitTime);
+                mWaitTime.text = GameManagerClientLobby.GameWaitTimeString(pattern.mInfoWaitTime);
 
             if (mTournament != null)
                 mTournament.SetActive(UserInfoClient.Instance.IsInTournament());
@@ -47,10 +47,10 @@ namespace DOMINO.CLIENT
             if (mWaitRoot == null)
                 return;
 
-            if (_pattern.mWaitCount > 0)
+            if (pattern.mWaitCount > 0)
             {
                 mWaitRoot.SetActive(true);
-                mWaitCount.text = _pattern.mWaitCount.ToString();
+                mWaitCount.text = pattern.mWaitCount.ToString();
             }
             else
                 mWaitRoot.SetActive(false);

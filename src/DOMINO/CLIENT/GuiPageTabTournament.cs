@@ -394,7 +394,7 @@ namespace DOMINO.CLIENT
 
 			if (_userInfo.mPrefab == null)
 			{
-				GameObject  go = (GameObject)GameObject.Instantiate(mTournamentUserPrefab, mTournamentUsersList);
+				GameObject  go = GameObject.Instantiate(mTournamentUserPrefab, mTournamentUsersList);
 				_userInfo.mPrefab = go.GetComponent<GuiTournamentPrefab>();
 				go.SetActive(true);
 			}
