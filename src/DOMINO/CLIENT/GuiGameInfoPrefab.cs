@@ -41,7 +41,7 @@ namespace DOMINO.CLIENT
         {
             int userId = UserInfoClient.Instance.mUserId;
             int seat = mUserId1 == userId ? 0 : mUserId2 == userId ? 1 : mUserId3 == userId ? 2 : 3;
-            userId = 1 << seat;
+            int seatFlag = 1 << seat;
 
             DateTime startTime = TimeConverter.ConvertFromUnixToLocal(mStartTime);
             mStartTimeGui.text = startTime.ToShortDateString() + " " + startTime.ToShortTimeString();
@@ -49,13 +49,13 @@ namespace DOMINO.CLIENT
             if (mDuration > 0)
             {
                 mDurationGui.text = GameManagerClientLobby.GetTimeString(mDuration);
-                EnumGuiId winResult = (mFlags & userId) == userId ? EnumGuiId.WIN : (seat == 0 || seat == 2) == mIsFirstWin ? EnumGuiId.DRAW : EnumGuiId.LOOSE;
+                EnumGuiId winResult = (mFlags & seatFlag) == seatFlag ? EnumGuiId.WIN : (seat == 0 || seat == 2) == mIsFirstWin ? EnumGuiId.DRAW : EnumGuiId.LOOSE;
                 mWinGui.text = LocalizeManager.GetGuiText(winResult);
             }
             else
             {
                 mDurationGui.text = string.Empty;
-                mWinGui.text = (mFlags & userId) == userId ? LocalizeManager.GetGuiText(EnumGuiId.SURRENDERED) : string.Empty;
+                mWinGui.text = (mFlags & seatFlag) == seatFlag ? LocalizeManager.GetGuiText(EnumGuiId.SURRENDERED) : string.Empty;
             }
         }
     }

@@ -24,7 +24,7 @@ namespace DOMINO.CLIENT
         private GuiGameInfoPrefab mLastGameInfo;
 
         private Vector3[] mTempCorners;
-        private Vector2 mTournamentViewportPos;
+        private Vector2 mGamesViewportPos;
 
         long mCheckGamesTime;
 
@@ -60,7 +60,7 @@ namespace DOMINO.CLIENT
             {
                 mTempCorners = new Vector3[4];
                 mGamesViewport.GetWorldCorners(mTempCorners);
-                mTournamentViewportPos = new Vector2(mTempCorners[0].y, mTempCorners[1].y);
+                mGamesViewportPos = new Vector2(mTempCorners[0].y, mTempCorners[1].y);
             }
 
             mLoadingPrefab.SetActive(false);
@@ -88,9 +88,9 @@ namespace DOMINO.CLIENT
         //-----------------------------------------------------------------------------------
         public GuiGameInfoPrefab GetGamePrefab(int _id)
         {
-            GameObject obj = Instantiate(mGameInfoPrefab, mGameInfoRoot);
-            GuiGameInfoPrefab game = obj.GetComponent<GuiGameInfoPrefab>();
-            obj.SetActive(true);
+            GameObject gameInfoObject = Instantiate(mGameInfoPrefab, mGameInfoRoot);
+            GuiGameInfoPrefab game = gameInfoObject.GetComponent<GuiGameInfoPrefab>();
+            gameInfoObject.SetActive(true);
             if (mFirstGameInfo == null)
             {
                 mGamesViewportRoot.SetActive(true);
@@ -172,7 +172,7 @@ namespace DOMINO.CLIENT
                 var rectTransform = mFirstGameInfo.GetComponent<RectTransform>();
                 rectTransform.GetWorldCorners(mTempCorners);
 
-                if (!mIsFirstLoaded && mTempCorners[1].y < mTournamentViewportPos.y - 10)
+                if (!mIsFirstLoaded && mTempCorners[1].y < mGamesViewportPos.y - 10)
                 {
                     mCheckGamesTime = GameManager.sMilliseconds + 1000;
                     mLoadingPrefab.transform.SetAsFirstSibling();
@@ -183,7 +183,7 @@ namespace DOMINO.CLIENT
                 rectTransform = mLastGameInfo.GetComponent<RectTransform>();
                 rectTransform.GetWorldCorners(mTempCorners);
 
-                if (!mIsLastLoaded && mTempCorners[0].y > mTournamentViewportPos.x + 10)
+                if (!mIsLastLoaded && mTempCorners[0].y > mGamesViewportPos.x + 10)
                 {
                     mCheckGamesTime = GameManager.sMilliseconds + 1000;
                     mLoadingPrefab.transform.SetAsLastSibling();
@@ -208,7 +208,7 @@ namespace DOMINO.CLIENT
                     var rectTransform = mLastGameInfo.GetComponent<RectTransform>();
                     rectTransform.GetWorldCorners(mTempCorners);
 
-                    if (!mIsLastLoaded && mTempCorners[0].y > mTournamentViewportPos.x + 10)
+                    if (!mIsLastLoaded && mTempCorners[0].y > mGamesViewportPos.x + 10)
                     {
                         mIsGamesLoading = true;
                         mLoadingPrefab.transform.SetAsLastSibling();
