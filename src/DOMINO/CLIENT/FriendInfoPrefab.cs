@@ -35,7 +35,7 @@ namespace DOMINO.CLIENT
         {
             mIsAvatarLoaded = !OptionsClient.Instance.mLoadAvatars;
             mNameText.text = (string.IsNullOrEmpty(mInfo.mNickName)) ? LocalizeManager.GetGuiText(EnumGuiId.GUEST) : mInfo.mNickName;
-            mUserIdText.text = (mInfo.mUserId < -(int) 1e5) ? (-mInfo.mUserId).ToString() : mInfo.mUserId.ToString();
+            mUserIdText.text = (mInfo.mUserId < -NetworkableConfig.UserMinId) ? (-mInfo.mUserId).ToString() : mInfo.mUserId.ToString();
             mRatingStars.value = mInfo.mTournamentStars;
             mLevel.text = mInfo.mLevel.ToString();
             mVipFrame.SetActive(mInfo.mVipTime > GameManager.sSecondsRelative);

@@ -120,7 +120,7 @@ namespace DOMINO.CLIENT
 
         private System.Collections.IEnumerator LoadAvatar ()
         {
-            string url = UserInfoClient.Instance.mAvatarUrl.IndexOf('?') < 0 ? UserInfoClient.Instance.mAvatarUrl + "?sz=" + 128 : UserInfoClient.Instance.mAvatarUrl;
+            string url = UserInfoClient.Instance.mAvatarUrl.IndexOf('?') < 0 ? UserInfoClient.Instance.mAvatarUrl + "?sz=" + NetworkableConfig.AvatarSize : UserInfoClient.Instance.mAvatarUrl;
             WWW www = new WWW(url);
             while (!www.isDone) yield return null;
             Texture2D avatar = www.texture;
