@@ -24,13 +24,13 @@ namespace DOMINO.CLIENT
             mStartOptions = new Options(OptionsClient.Instance);
 
             int graphics = mStartOptions.mGraphicLevel;
-            if (graphics == 0)
+            if (graphics == (int)EnumOptionsGraphicLevel.LOW)
             {
                 mLowGraphics.isOn = true;
                 mMediumGraphics.isOn = false;
                 mHighGraphics.isOn = false;
             }
-            else if (graphics == 1)
+            else if (graphics == (int)EnumOptionsGraphicLevel.MEDIUM)
             {
                 mMediumGraphics.isOn = true;
                 mLowGraphics.isOn = false;
@@ -76,9 +76,9 @@ namespace DOMINO.CLIENT
         {
             if (mIsSelectPhase || !_toggle.isOn) return;
 
-            if (_toggle == mLowGraphics) OptionsClient.Instance.SetupGraphicLevel(0);
-            else if (_toggle == mMediumGraphics) OptionsClient.Instance.SetupGraphicLevel(1);
-            else OptionsClient.Instance.SetupGraphicLevel(2);
+            if (_toggle == mLowGraphics) OptionsClient.Instance.SetupGraphicLevel((int)EnumOptionsGraphicLevel.LOW);
+            else if (_toggle == mMediumGraphics) OptionsClient.Instance.SetupGraphicLevel((int)EnumOptionsGraphicLevel.MEDIUM);
+            else OptionsClient.Instance.SetupGraphicLevel((int)EnumOptionsGraphicLevel.HIGH);
         }
     
         public void OnChangeSoundEffectLevel()
