@@ -82,8 +82,8 @@ namespace DOMINO
         private static ReusableList<GameRules_KOZEL_EUR_1_VS_1> sRules = new ReusableList<GameRules_KOZEL_EUR_1_VS_1>();
         public GamePattern_KOZEL_EUR_1_VS_1()
         {
-            mTypeId = 3;
-            mNumDominoInDeck = 28;
+            mTypeId = (int)EnumGameType.KOZEL_EUR_1_VS_1;
+            mNumDominoInDeck = DominoPattern.sNumDomino28;
             mNumDominoInDeckNulable = mNumDominoInDeck - 1;
             mNumDominoInHand = 7;
             mStartDominoValue1 = -1;
@@ -130,8 +130,8 @@ namespace DOMINO
         private static ReusableList<GameRules_KOZEL_EUR_PAIRED> sRules = new ReusableList<GameRules_KOZEL_EUR_PAIRED>();
         public GamePattern_KOZEL_EUR_PAIRED()
         {
-            mTypeId = 2;
-            mNumDominoInDeck = 28;
+            mTypeId = (int)EnumGameType.KOZEL_EUR_PAIRED;
+            mNumDominoInDeck = DominoPattern.sNumDomino28;
             mNumDominoInDeckNulable = mNumDominoInDeck - 1;
             mNumDominoInHand = 7;
             mStartDominoValue1 = -1;
@@ -179,8 +179,8 @@ namespace DOMINO
         private static ReusableList<GameRules_KOZEL_KIDS_EUR> sRules = new ReusableList<GameRules_KOZEL_KIDS_EUR>();
         public GamePattern_KOZEL_KIDS_EUR()
         {
-            mTypeId = 6;
-            mNumDominoInDeck = 28;
+            mTypeId = (int)EnumGameType.KOZEL_KIDS_EUR;
+            mNumDominoInDeck = DominoPattern.sNumDomino28;
             mNumDominoInDeckNulable = mNumDominoInDeck - 1;
             mNumDominoInHand = 7;
             mStartDominoValue1 = 1;
@@ -231,8 +231,8 @@ namespace DOMINO
         private static ReusableList<GameRules_KOZEL_KIDS_RUS> sRules = new ReusableList<GameRules_KOZEL_KIDS_RUS>();
         public GamePattern_KOZEL_KIDS_RUS()
         {
-            mTypeId = 7;
-            mNumDominoInDeck = 28;
+            mTypeId = (int)EnumGameType.KOZEL_KIDS_RUS;
+            mNumDominoInDeck = DominoPattern.sNumDomino28;
             mNumDominoInDeckNulable = mNumDominoInDeck - 1;
             mNumDominoInHand = 7;
             mStartDominoValue1 = 1;

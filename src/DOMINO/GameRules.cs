@@ -10,7 +10,7 @@ namespace DOMINO
 {
     public abstract class GameRules : Identified
     {
-        public TableDomino[] mTableDominos = new TableDomino[28];
+        public TableDomino[] mTableDominos = new TableDomino[DominoPattern.sNumDomino28];
         public int[] mTableEnds;
         public int   mTableDominosCount    ;
         public int   mScoreHistoryCount;

@@ -5,7 +5,7 @@ namespace DOMINO
         public GameRules_PHONE_PAIRED()
         {
             mTeams = new TeamPaired[2]{ new TeamPaired(), new TeamPaired() };
-            mPattern = GameManager.sGamePatterns[4];
+            mPattern = GameManager.sGamePatterns[GAME_DOMINO_PATTERN_TYPE.PATTERN_GAME_PHONE_PAIRED];
             mTableEnds = new int[4];
         }
     }
