@@ -25,16 +25,16 @@ namespace DOMINO
             }
         }
 
-        public void Add(int _value2)
+        public void Add(int _value)
         {
             mPressure++;
             mCount++;
-            mPairs[_value2]++;
+            mPairs[_value]++;
         }
 
-        public void Remove(int _value2)
+        public void Remove(int _value)
         {
-            mPairs[_value2]--;
+            mPairs[_value]--;
             mCount--;
         }
     }

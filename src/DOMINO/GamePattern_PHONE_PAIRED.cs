@@ -36,10 +36,10 @@ namespace DOMINO
         }
         public sealed override int GetNextPlayerId(int _prevPlayer)
         {
-            var r = _prevPlayer + 1;
-            if (r >= mNumPlayers)
-                r = 0;
-            return r;
+            var nextPlayer = _prevPlayer + 1;
+            if (nextPlayer >= mNumPlayers)
+                nextPlayer = 0;
+            return nextPlayer;
         }
 
 

@@ -41,15 +41,15 @@ namespace DOMINO
             if (mDeck.mDominoCount == 0)
                 return 0;
 
-            var cfg = mDeck.mDominoInfo;
-            for (var value = 0; value < cfg.Length; value++)
+            var info = mDeck.mDominoInfo;
+            for (var value = 0; value < info.Length; value++)
             {
-                var noInf = cfg[value];
-                if (noInf.mCount == 0)
+                var curInfo = info[value];
+                if (curInfo.mCount == 0)
                     continue;
 
-                var pairs = noInf.mPairs;
-                for (var i = value; i < cfg.Length; i++)
+                var pairs = curInfo.mPairs;
+                for (var i = value; i < info.Length; i++)
                 {
                     if (pairs[i])
                         sum += value + i;

@@ -60,28 +60,28 @@ namespace DOMINO
         //------------------------------------------------------------------------------------------------------------------------
         protected int    GetFirstPlayerStepPressured    (GamePlayerServer _player, ref int _value1, ref int _value2)
         {
-            var dd = _player.mDeck;
-            var cfg = dd.mDominoInfo;
+            var deck = _player.mDeck;
+            var info = deck.mDominoInfo;
 
             var maxValue = 0;
             DominoInDeck di;
             var i = 0;
-            for (; i < cfg.Length; i++)
+            for (; i < info.Length; i++)
             {
-                di = cfg[i];
+                di = info[i];
                 if (di.mCount == 0)
                     continue;
 
-                var val = di.mCount;
-                if (val > maxValue)
+                var count = di.mCount;
+                if (count > maxValue)
                 {
                     _value1 = i;
-                    maxValue = val;
+                    maxValue = count;
                 }
             }
 
             maxValue = 0;
-            var pairs = cfg[_value1].mPairs;
+            var pairs = info[_value1].mPairs;
             for (i = 0; i < pairs.Length; i++)
             {
                 if (!pairs[i])
@@ -92,12 +92,12 @@ namespace DOMINO
                     break;
                 }
 
-                di = cfg[i];
-                var val = di.mCount;
-                if (val > maxValue)
+                di = info[i];
+                var count = di.mCount;
+                if (count > maxValue)
                 {
                     _value2 = i;
-                    maxValue = val;
+                    maxValue = count;
                 }
             }
 
