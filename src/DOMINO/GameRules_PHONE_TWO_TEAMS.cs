@@ -254,10 +254,10 @@ namespace DOMINO
 								continue;
 							
 							_value1 = i;
-							bool [] bb = dominoInfoSelfValue.mPairs;
-							for (int j = 0; j < bb.Length; j++)
+							bool [] pairs = dominoInfoSelfValue.mPairs;
+							for (int j = 0; j < pairs.Length; j++)
 							{
-								if (bb[j])
+								if (pairs[j])
 								{
 									_value2 = j;
 									return 0;
@@ -298,10 +298,10 @@ namespace DOMINO
 				dominoInfoSelfValue = dominoInfoSelf [end1];
 				if (dominoInfoSelfValue.mCount > 0)	{
 					_value1 = end1;
-					bool [] bb = dominoInfoSelfValue.mPairs;
-					for (int j = 0; j < bb.Length; j++)
+					bool [] pairs = dominoInfoSelfValue.mPairs;
+					for (int j = 0; j < pairs.Length; j++)
 					{
-						if (bb[j])
+						if (pairs[j])
 						{
 							_value2 = j;
 							return 0;
@@ -316,10 +316,10 @@ namespace DOMINO
 					dominoInfoSelfValue = dominoInfoSelf[end2];
 					if (dominoInfoSelfValue.mCount > 0)	{
 	                    _value1 = end2;
-						bool [] bb = dominoInfoSelfValue.mPairs;
-						for (int j = 0; j < bb.Length; j++)
+						bool [] pairs = dominoInfoSelfValue.mPairs;
+						for (int j = 0; j < pairs.Length; j++)
 						{
-							if (bb[j])
+							if (pairs[j])
 							{
 								_value2 = j;
 								return 0;
@@ -340,10 +340,10 @@ namespace DOMINO
                     if (dominoInfoSelfValue.mCount > 0)
                     {
                         _value1 = end3;
-                        bool[] bb = dominoInfoSelfValue.mPairs;
-                        for (int j = 0; j < bb.Length; j++)
+                        bool[] pairs = dominoInfoSelfValue.mPairs;
+                        for (int j = 0; j < pairs.Length; j++)
                         {
-                            if (bb[j])
+                            if (pairs[j])
                             {
                                 _value2 = j;
                                 return 0;
@@ -361,10 +361,10 @@ namespace DOMINO
                     if (dominoInfoSelfValue.mCount > 0)
                     {
                         _value1 = end4;
-                        bool[] bb = dominoInfoSelfValue.mPairs;
-                        for (int j = 0; j < bb.Length; j++)
+                        bool[] pairs = dominoInfoSelfValue.mPairs;
+                        for (int j = 0; j < pairs.Length; j++)
                         {
-                            if (bb[j])
+                            if (pairs[j])
                             {
                                 _value2 = j;
                                 return 0;
@@ -392,9 +392,9 @@ namespace DOMINO
 
 			dominoInfoSelfValue = dominoInfoSelf [end1];
 			if (dominoInfoSelfValue.mCount > 0)	{
-				bool [] bb = dominoInfoSelfValue.mPairs;
-				for (int j = 0; j < bb.Length; j++)	{
-					if (bb[j])
+				bool [] pairs = dominoInfoSelfValue.mPairs;
+				for (int j = 0; j < pairs.Length; j++)	{
+					if (pairs[j])
 					{
 						scoreRound = j + mEndScores[1] + mEndScores[2] + mEndScores[3];
 
@@ -432,9 +432,9 @@ namespace DOMINO
 			if (end2 != end1 || mEndScores [1] != mEndScores [0]) {
 				dominoInfoSelfValue = dominoInfoSelf [end2];
 				if (dominoInfoSelfValue.mCount > 0)	{
-					bool [] bb = dominoInfoSelfValue.mPairs;
-					for (int j = 0; j < bb.Length; j++)	{
-						if (bb[j])
+					bool [] pairs = dominoInfoSelfValue.mPairs;
+					for (int j = 0; j < pairs.Length; j++)	{
+						if (pairs[j])
 						{
 							scoreRound = mEndScores [0] + j + mEndScores [2] + mEndScores[3];
 							
@@ -493,10 +493,10 @@ namespace DOMINO
                     dominoInfoSelfValue = dominoInfoSelf[end3];
                     if (dominoInfoSelfValue.mCount > 0)
                     {
-                        bool[] bb = dominoInfoSelfValue.mPairs;
-                        for (int j = 0; j < bb.Length; j++)
+                        bool[] pairs = dominoInfoSelfValue.mPairs;
+                        for (int j = 0; j < pairs.Length; j++)
                         {
-                            if (bb[j])
+                            if (pairs[j])
                             {
                                 scoreRound = mEndScores[0] + mEndScores[1] + j + mEndScores[3];
 
@@ -545,10 +545,10 @@ namespace DOMINO
                         dominoInfoSelfValue = dominoInfoSelf[end4];
                         if (dominoInfoSelfValue.mCount > 0)
                         {
-                            bool[] bb = dominoInfoSelfValue.mPairs;
-                            for (int j = 0; j < bb.Length; j++)
+                            bool[] pairs = dominoInfoSelfValue.mPairs;
+                            for (int j = 0; j < pairs.Length; j++)
                             {
-                                if (bb[j])
+                                if (pairs[j])
                                 {
                                     scoreRound = mEndScores[0] + mEndScores[1] + mEndScores[2] + j;
 
@@ -974,7 +974,7 @@ namespace DOMINO
 			mScoreHistoryCount++;
 			int teamScore2 = team2.GetGameScore();
 
-			bool isFish = false;
+			bool isRecorded = false;
 			if (mFisherId > -1 || _isCannotStep)
 			{
 				score1cur.mIsFish = mFisherId > -1;
@@ -988,13 +988,13 @@ namespace DOMINO
 				}
 
 				int teamScore1 = team1.GetGameScore();
-				isFish = CalcFishScore(score1prev, score2prev, score1cur, score2cur, teamScore1, teamScore2, roundScore1, roundScore2);
+				isRecorded = CalcFishScore(score1prev, score2prev, score1cur, score2cur, teamScore1, teamScore2, roundScore1, roundScore2);
 			}
 			else
 			{
 				score1cur.mIsFish = false;
 				score2cur.mIsFish = false;
-				isFish = CalcScore(score1prev, score2prev, score1cur, score2cur, teamScore2, roundScore1, roundScore2);
+				isRecorded = CalcScore(score1prev, score2prev, score1cur, score2cur, teamScore2, roundScore1, roundScore2);
 			}
 
 			if (mStartPlayer.mIdInGame == 0 || mStartPlayer.mIdInGame == 2)
@@ -1005,7 +1005,7 @@ namespace DOMINO
 			mStartPlayer = team2.GetPlayer (mPattern.GetNextPlayerId(mStartPlayer.mIdInGame));
 			mStartDominoValue1 = -1;
 
-			return isFish;
+			return isRecorded;
 		}
 
 		protected bool CalcScore(RoundScore prevScoreMy, RoundScore prevScoreEnemy, RoundScore curScoreMy, RoundScore curScoreEnemy, int scoreThisGameEnemy, int roundScoreMy, int roundScoreEnemy)
@@ -1158,7 +1158,7 @@ namespace DOMINO
 			}
 			
 			bool hasStep = false;
-			bool [] bb;
+			bool [] pairs;
 			DominoInDeck infoStepFirst;
 			int end;
 			int valueUsed;
@@ -1170,10 +1170,10 @@ namespace DOMINO
 				if (infoStepFirst.mCount == 0)
 					continue;
 				
-				bb = infoStepFirst.mPairs;
-				for (int j = i; j < bb.Length; j++)
+				pairs = infoStepFirst.mPairs;
+				for (int j = i; j < pairs.Length; j++)
 				{
-					if (!bb[j])
+					if (!pairs[j])
 						continue;
 
 					if (i == j)
@@ -1317,7 +1317,7 @@ namespace DOMINO
 			
 			if (mStartDominoValue1 < 0)
 			{
-				bool [] bb;
+				bool [] pairs;
 				DominoInDeck infoFirst;
 				for (int i = 0; i < playerInfo.Length; i++)
 				{
@@ -1325,10 +1325,10 @@ namespace DOMINO
 					if (infoFirst.mCount == 0)
 						continue;
 					
-					bb = infoFirst.mPairs;
-					for (int j = i; j < bb.Length; j++)
+					pairs = infoFirst.mPairs;
+					for (int j = i; j < pairs.Length; j++)
 					{
-						if (bb[j])
+						if (pairs[j])
 						{
 							_dominoCanUsed.Add(i);
 							_dominoCanUsed.Add(j);
