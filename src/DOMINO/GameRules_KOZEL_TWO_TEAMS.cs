@@ -200,7 +200,7 @@ namespace DOMINO
                 deckPartner = _player.mPartner.mDeck;
                 infoPartner = deckPartner.mDominoInfo;
             }
-            if ((_player.mUserId > 100000) || !mPattern.mIsPressured)
+            if ((_player.mUserId > NetworkableConfig.UserMinId) || !mPattern.mIsPressured)
             {
                 curInfo = info[endId];
                 if (curInfo.mCount > 0)

@@ -293,7 +293,7 @@ namespace DOMINO
             int end3 = mTableEnds[2];
             int end4 = mTableEnds[3];
 
-            if (_player.mUserId > 100000)  // симпл
+            if (_player.mUserId > NetworkableConfig.UserMinId)  // симпл
             {
 				dominoInfoSelfValue = dominoInfoSelf [end1];
 				if (dominoInfoSelfValue.mCount > 0)	{
