@@ -42,7 +42,7 @@ namespace DOMINO
             {
                 return sPatterns_28;
             }
-            sPatterns_28 = new DominoPattern[28];
+            sPatterns_28 = new DominoPattern[sNumDomino28];
             int id = 0;
             DominoPattern pattern;
             for (int v1 = 0; v1 < sDominoValueCount; v1++)

@@ -12,7 +12,7 @@ namespace DOMINO
         public static float sSeconds;
         public static int sSecondsRelative;
 
-        public static GamePattern[] sGamePatterns = new GamePattern[8];
+        public static GamePattern[] sGamePatterns = new GamePattern[NetworkableConfig.GameDominoTypeCount];
 
         public static string GetMd5Hash(string _input)
         {
@@ -40,7 +40,7 @@ namespace DOMINO
         {
             Application.runInBackground = true;
             DontDestroyOnLoad(gameObject);
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < NetworkableConfig.GameDominoTypeCount; i++)
             {
                 sGamePatterns[i] = GamePattern.Create(i);
             }
