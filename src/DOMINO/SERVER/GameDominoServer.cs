@@ -14,7 +14,7 @@ namespace DOMINO.SERVER
 		    public int			mLobbySecure = new int();	// сетевой ключ
 		    private int			mReadyCount = new int();
 		    public GamePlayerServer mCurPlayer;
-		    public GamePlayerServer[]	mPlayers = new GamePlayerServer[4];
+		    public GamePlayerServer[]	mPlayers = new GamePlayerServer[NetworkableConfig.MaxPlayerCount];
 		    public DominoPattern[]		mMarketDominos = new DominoPattern[21];
 		    public int			mStepDominoValue1 = new int();
 		    public int			mStepDominoValue2 = new int();  // значение доминошки по второй половине пары
@@ -82,7 +82,7 @@ namespace DOMINO.SERVER
 			    mPlayersCannotStepCount = 0;
 			    mRules.GameStart(mPlayers);
 			
-			    int[] _numbers = new int[28];
+			    int[] _numbers = new int[DominoPattern.sNumDomino28];
 			    int _r1, _r2;
 			    GamePlayerServer _pla;
 			    DominoPattern[] _dominos = mPattern.mDominoPatterns;
@@ -146,7 +146,7 @@ namespace DOMINO.SERVER
 				    while (_deck.mDominoCount < mPattern.mNumDominoInHand)
 				    {
 					    _r1 = (int)(RandomGenerator.Get()*(_max));
-					    _r2 = (int)_numbers[_r1];
+					    _r2 = _numbers[_r1];
 					    _DominoPat = _dominos[_r2];
 					
 					    _numbers[_r1] = _numbers[_max--];
@@ -185,7 +185,7 @@ namespace DOMINO.SERVER
 				    while( _max >= 0)
 				    {
 					    _r1 = (int)(RandomGenerator.Get()*(_max));
-					    _r2 = (int)_numbers[_r1];
+					    _r2 = _numbers[_r1];
 					    _DominoPat = _dominos[_r2];
 					
 					    _numbers[_r1] = _numbers[_max--];
@@ -286,7 +286,7 @@ namespace DOMINO.SERVER
 					    return false;
 				    }
 
-				    if (mCurPlayer.mUserId > 100000)
+				    if (mCurPlayer.mUserId > NetworkableConfig.UserMinId)
 				    {
 					    mStepEnd = -1;
 					    mStepDominoValue1 = -1;
@@ -528,7 +528,7 @@ namespace DOMINO.SERVER
 			    }
 			    else
 			    {
-				    mUpdateEndTime = GameManager.sMilliseconds + 10000 + sPlayerExtraPeriod;
+				    mUpdateEndTime = GameManager.sMilliseconds + NetworkableConfig.TimeBetweenRounds + sPlayerExtraPeriod;
 				    SetupPhase( EnumGameState.BETWEEN_ROUNDS);
 			    }
 
