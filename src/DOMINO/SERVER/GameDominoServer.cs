@@ -341,7 +341,7 @@ namespace DOMINO.SERVER
 			    SetupPhase( EnumGameState.IDLE);
 		    }		
 
-		    public bool UserDisconnected( GamePlayerServer _user1)
+		    public bool UserDisconnected( GamePlayerServer _player)
 		    {
 			    return false;
 		    }
