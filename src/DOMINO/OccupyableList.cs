@@ -48,7 +48,7 @@ namespace DOMINO
 
         public T this [int _index]
         {
-            get { return _index < mObjects.Count ? (T)mObjects[_index] : null; }
+            get { return _index < mObjects.Count ? mObjects[_index] : null; }
         }
 
         public T GetFree()
