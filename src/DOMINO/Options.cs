@@ -36,9 +36,9 @@ namespace DOMINO
         public bool Read(NetworkReader _stream)
         {
             mGraphicLevel = _stream.ReadInt32();
-            if(mGraphicLevel < 0 || mGraphicLevel >= 5)
+            if(mGraphicLevel < 0 || mGraphicLevel >= (int)EnumOptionsGraphicLevel.COUNT)
             {
-                mGraphicLevel = 1;
+                mGraphicLevel = (int)EnumOptionsGraphicLevel.MEDIUM;
             }
             mSoundEffectLevel = _stream.ReadInt32();
             if (mSoundEffectLevel < 0 || mSoundEffectLevel > 100)
