@@ -36,9 +36,9 @@ namespace DOMINO
 
         public static int SecondsNextDay()
         {
-            int _now = (int)((System.DateTime.UtcNow - sOrigin).TotalSeconds);
+            int now = (int)((System.DateTime.UtcNow - sOrigin).TotalSeconds);
 
-            return _now + SecondsInDay;
+            return now + SecondsInDay;
         }
 
         public static int SecondsNextWeek()
@@ -54,9 +54,9 @@ namespace DOMINO
         public static int SecondsCurWeek()
         {
             System.DateTime now = System.DateTime.UtcNow;
-            int next = ((7 + (int)now.DayOfWeek - 1) % 7);
+            int daysFromMonday = ((7 + (int)now.DayOfWeek - 1) % 7);
 
-            DateTime result = now.AddDays(-next).Date;
+            DateTime result = now.AddDays(-daysFromMonday).Date;
 
             return (int)(result - sOrigin).TotalSeconds;
         }
