@@ -9,9 +9,9 @@ namespace DOMINO
             return Random.value;
         }
 
-        public static int Range(int _i1, int _i2)
+        public static int Range(int _min, int _max)
         {
-            return Random.Range(_i1, _i2);
+            return Random.Range(_min, _max);
         }
     }
 }
