@@ -77,14 +77,14 @@ namespace DOMINO.CLIENT
 
         private void PrepareSceneDominoes()
         {
-            Material mat = (mPattern != null && (mPattern.mTypeId == 7 || mPattern.mTypeId == 6)) ? 
+            Material mat = (mPattern != null && (mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_RUS || mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_EUR)) ? 
                 GameManagerClientLobby.Instance.mKidsMaterial : GameManagerClientLobby.Instance.mNormalMaterial;
             if (mSceneDominos == null)
             {
-                mSceneDominos = new DominoPrefab[28];
-                for (int i = 0; i < 28; i++)
+                mSceneDominos = new DominoPrefab[DominoPattern.sNumDomino28];
+                for (int i = 0; i < DominoPattern.sNumDomino28; i++)
                 {
-					GameObject go = (GameObject)GameObject.Instantiate(GuiManager.Instance.mDominoPrefab, GameManagerClientLobby.Instance.transform);
+					GameObject go = GameObject.Instantiate(GuiManager.Instance.mDominoPrefab, GameManagerClientLobby.Instance.transform);
                     go.GetComponent<Renderer>().material = mat;
                     DominoPrefab dp = go.GetComponent<DominoPrefab>();
                     dp.mIdInScene = i;
@@ -120,7 +120,7 @@ namespace DOMINO.CLIENT
             }
             else
             {
-                for (int i = 0; i < 28; i++)
+                for (int i = 0; i < DominoPattern.sNumDomino28; i++)
                 {
                     mSceneDominos[i].gameObject.SetActive(true);
                     mSceneDominos[i].GetComponent<Renderer>().material = mat;
@@ -129,7 +129,7 @@ namespace DOMINO.CLIENT
             
 			if (mPattern != null)
 			{
-				for (int i = mPattern.mNumDominoInDeck; i < 28; i++)
+				for (int i = mPattern.mNumDominoInDeck; i < DominoPattern.sNumDomino28; i++)
 				{
 					mSceneDominos[i].gameObject.SetActive(false);
 				}
@@ -354,7 +354,7 @@ namespace DOMINO.CLIENT
 
             if (mPattern != null)
             {
-                var m = (mPattern.mTypeId == 7 || mPattern.mTypeId == 6) ? GameManagerClientLobby.Instance.mKidsSelectionMaterial :
+                var m = (mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_RUS || mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_EUR) ? GameManagerClientLobby.Instance.mKidsSelectionMaterial :
                     GameManagerClientLobby.Instance.mSelectionMaterial;
 
                 if (mTableEndHelpers == null)
@@ -363,7 +363,7 @@ namespace DOMINO.CLIENT
                     TableEndHelper helper;
                     for (int i = 0; i < 4; i++)
                     {
-                        GameObject go = (GameObject)GameObject.Instantiate(
+                        GameObject go = GameObject.Instantiate(
                             GuiManager.Instance.mTableEndHelperPrefab, mGameScene.mTableConnector);
 
                         helper = go.GetComponent<TableEndHelper>();
@@ -1096,7 +1096,7 @@ namespace DOMINO.CLIENT
         {
             mState = EnumGameState.END;
 
-            bool iWin = ((mPattern.mTypeId == 6 || mPattern.mTypeId == 7)? 
+            bool iWin = ((mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_EUR || mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_RUS)? 
                 (!_command.mIsFirstTeamWin ? (mPlayerMy.mIdInGame == 1 || mPlayerMy.mIdInGame == 3) : mPlayerMy.mIdInGame == 0 || mPlayerMy.mIdInGame == 2)
                     : (_command.mIsFirstTeamWin ? (mPlayerMy.mIdInGame == 0 || mPlayerMy.mIdInGame == 2) : mPlayerMy.mIdInGame == 1 || mPlayerMy.mIdInGame == 3));
 
