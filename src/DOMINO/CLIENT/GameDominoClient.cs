@@ -172,7 +172,7 @@ namespace DOMINO.CLIENT
                 id = _players[i];
                 if (id < 0)
                 {
-                    if (-id > 100000)
+                    if (-id > NetworkableConfig.UserMinId)
                     {
                         id = -id;
                         isBot = true;
@@ -332,29 +332,29 @@ namespace DOMINO.CLIENT
             {
                 mGameScene = _scene;
 
-                Vector3 dp = mGameScene.mTableConnector.transform.position;
-                dp.y += mDominoSizeHalf.y;
-                mGameScene.mTableConnector.transform.position = dp;
+                Vector3 connectorPos = mGameScene.mTableConnector.transform.position;
+                connectorPos.y += mDominoSizeHalf.y;
+                mGameScene.mTableConnector.transform.position = connectorPos;
                 mTableConnector = mGameScene.mTableConnector;
 
-                Transform me = _myPlayer.mMessage.transform;
+                Transform messageTransform = _myPlayer.mMessage.transform;
 
                 Vector2 screenPoint = Camera.main.WorldToScreenPoint(mGameScene.mMyMessageConnector.position);
                 Vector2 anchoredPosition;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(
-                    me.parent.GetComponent<RectTransform>(),
+                    messageTransform.parent.GetComponent<RectTransform>(),
                     screenPoint,
                     null,
                     out anchoredPosition);
 
-                me.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
+                messageTransform.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
             }
 
             mTableConnector.localScale = Vector3One;
 
             if (mPattern != null)
             {
-                var m = (mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_RUS || mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_EUR) ? GameManagerClientLobby.Instance.mKidsSelectionMaterial :
+                var selectionMaterial = (mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_RUS || mPattern.mTypeId == GAME_DOMINO_PATTERN.GAME_PATTERN_KOZEL_KIDS_EUR) ? GameManagerClientLobby.Instance.mKidsSelectionMaterial :
                     GameManagerClientLobby.Instance.mSelectionMaterial;
 
                 if (mTableEndHelpers == null)
@@ -368,7 +368,7 @@ namespace DOMINO.CLIENT
 
                         helper = go.GetComponent<TableEndHelper>();
                         helper.mEndId = i;
-                        go.GetComponent<Renderer>().material = m;
+                        go.GetComponent<Renderer>().material = selectionMaterial;
 
                         go.SetActive(false);
 
@@ -379,7 +379,7 @@ namespace DOMINO.CLIENT
                 {
                     for (int i = 0; i < 4; i++)
                     {
-                        mTableEndHelpers[i].GetComponent<Renderer>().material = m;
+                        mTableEndHelpers[i].GetComponent<Renderer>().material = selectionMaterial;
                     }
                 }
             }
@@ -1587,34 +1587,34 @@ namespace DOMINO.CLIENT
                 OnDominoUnselect();
             }
 
-            int endId = mRules.EndsCanUsed(_domino.mValue1, _domino.mValue2);
-            if (endId == 0)
+            int endsCanUsed = mRules.EndsCanUsed(_domino.mValue1, _domino.mValue2);
+            if (endsCanUsed == 0)
             {
                 return;
             }
 
-            if (endId == 1)
+            if (endsCanUsed == 1)
             {
                 mDominoSelected = _domino;
                 OnDominoStep(0);
                 return;
             }
 
-            if (endId == 2)
+            if (endsCanUsed == 2)
             {
                 mDominoSelected = _domino;
                 OnDominoStep(1);
                 return;
             }
 
-            if (endId == 4)
+            if (endsCanUsed == 4)
             {
                 mDominoSelected = _domino;
                 OnDominoStep(2);
                 return;
             }
 
-            if (endId == 8)
+            if (endsCanUsed == 8)
             {
                 mDominoSelected = _domino;
                 OnDominoStep(3);
@@ -1624,56 +1624,56 @@ namespace DOMINO.CLIENT
             float[] tmpPos = new float[2];
             Quaternion tmpRot = Quaternion.identity;
 
-            Vector3 vector3 = Vector3Zero;
+            Vector3 helperPos = Vector3Zero;
 
 			TableEndHelper end;
-			if ((endId & 1) == 1)
+			if ((endsCanUsed & 1) == 1)
             {
                 CalcDominoInEnd(_domino.mValue1, _domino.mValue2, 0, ref tmpPos, ref tmpRot);
                 end = mTableEndHelpers[0];
 
                 DominoPrefab.SetupDomino(end.gameObject, _domino.mValue1, _domino.mValue2);
-                vector3.Set(tmpPos[0], 0, tmpPos[1]);
-				end.transform.localPosition = vector3;
+                helperPos.Set(tmpPos[0], 0, tmpPos[1]);
+				end.transform.localPosition = helperPos;
                 end.transform.localRotation = tmpRot;
                 end.gameObject.SetActive(true);
             }
 
-            if ((endId & 2) == 2)
+            if ((endsCanUsed & 2) == 2)
             {
                 CalcDominoInEnd(_domino.mValue1, _domino.mValue2, 1, ref tmpPos, ref tmpRot);
                 end = mTableEndHelpers[1];
 
                 DominoPrefab.SetupDomino(end.gameObject, _domino.mValue1, _domino.mValue2);
 
-                vector3.Set(tmpPos[0], 0, tmpPos[1]);
-				end.transform.localPosition = vector3;
+                helperPos.Set(tmpPos[0], 0, tmpPos[1]);
+				end.transform.localPosition = helperPos;
                 end.transform.localRotation = tmpRot;
                 end.gameObject.SetActive(true);
             }
 
-            if ((endId & 4) == 4)
+            if ((endsCanUsed & 4) == 4)
             {
                 CalcDominoInEnd(_domino.mValue1, _domino.mValue2, 2, ref tmpPos, ref tmpRot);
                 end = mTableEndHelpers[2];
 
                 DominoPrefab.SetupDomino(end.gameObject, _domino.mValue1, _domino.mValue2);
 
-                vector3.Set(tmpPos[0], 0, tmpPos[1]);
-				end.transform.localPosition = vector3;
+                helperPos.Set(tmpPos[0], 0, tmpPos[1]);
+				end.transform.localPosition = helperPos;
                 end.transform.localRotation = tmpRot;
                 end.gameObject.SetActive(true);
             }
 
-            if ((endId & 8) == 8)
+            if ((endsCanUsed & 8) == 8)
             {
                 CalcDominoInEnd(_domino.mValue1, _domino.mValue2, 3, ref tmpPos, ref tmpRot);
                 end = mTableEndHelpers[3];
 
                 DominoPrefab.SetupDomino(end.gameObject, _domino.mValue1, _domino.mValue2);
 
-                vector3.Set(tmpPos[0], 0, tmpPos[1]);
-				end.transform.localPosition = vector3;
+                helperPos.Set(tmpPos[0], 0, tmpPos[1]);
+				end.transform.localPosition = helperPos;
                 end.transform.localRotation = tmpRot;
                 end.gameObject.SetActive(true);
             }
