@@ -136,7 +136,7 @@ namespace DOMINO.CLIENT
 				{
 					if (!mIsSelected)
 					{
-						if (mPlayerInfo != null && mPlayerInfo.mInfo.mUserId > 100000 && mPlayerInfo.mInfo.mLevel > 0)
+						if (mPlayerInfo != null && mPlayerInfo.mInfo.mUserId > NetworkableConfig.UserMinId && mPlayerInfo.mInfo.mLevel > 0)
 						{
 							mLevelBg.SetActive(true);
 						}
@@ -228,7 +228,7 @@ namespace DOMINO.CLIENT
 			mIsSelected = true;
 			if (mAvatarRoot != null && !mIsInfo)
 			{
-				if (mPlayerInfo != null && mPlayerInfo.mInfo.mUserId > 100000 && mPlayerInfo.mInfo.mLevel > 0)
+				if (mPlayerInfo != null && mPlayerInfo.mInfo.mUserId > NetworkableConfig.UserMinId && mPlayerInfo.mInfo.mLevel > 0)
 				{
 					mLevelBg.SetActive(true);
 				}
