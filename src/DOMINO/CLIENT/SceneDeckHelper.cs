@@ -125,7 +125,7 @@ namespace DOMINO.CLIENT
                 if (domino.mRealIdInDeck > _realIdInDeck)
                     --domino.mRealIdInDeck;
                 pos.x = x + sizeExpandedX * domino.mRealIdInDeck;
-                pos.z = mDominos[i].mCanUsed ? 0.02f : 0;
+                pos.z = mDominos[i].mCanUsed ? DominoPrefab.sCanUsedPosition : 0;
                 mDominos[i].Goto(pos, mDominos[i].transform.localRotation, null, 0, 0, sSpeedCenter, 0);
             }
 
