@@ -23,7 +23,7 @@ namespace DOMINO.CLIENT
         /// <summary>
         /// Кол-во костей игре
         /// </summary>
-        protected int mDominoCount = 28;
+        protected int mDominoCount = DominoPattern.sNumDomino28;
         protected DominoPrefab[] mSceneDominos;
         protected GuiPlayer mPlayerMy;
         
@@ -98,7 +98,7 @@ namespace DOMINO.CLIENT
         {
             mPairsCount = 0;
             mSelectedDomino = null;
-            mTableDominoesCount = 28;
+            mTableDominoesCount = DominoPattern.sNumDomino28;
             if (mDeckHelper == null)
                 mDeckHelper = new int[mTableDominoesCount];
             for (int i = 0; i < mTableDominoesCount; ++i)//доминошки которые можно выбрать
@@ -294,19 +294,19 @@ namespace DOMINO.CLIENT
         {
             DominoPyramid domino;
             DominoPyramid dominoCompare;
-            int value1;
+            int dominoSum;
             for (int i = 0; i < mTableDominoesCount; ++i)
             {
                 domino = mTableDominoes[i];
                 if (!domino.mIsFaceUp)
                     continue;
-                value1 = domino.mSceneDomino.mValue1 + domino.mSceneDomino.mValue2;
+                dominoSum = domino.mSceneDomino.mValue1 + domino.mSceneDomino.mValue2;
                 for (int j = i + 1; j < mTableDominoesCount; ++j)
                 {
                     dominoCompare = mTableDominoes[j];
                     if (!dominoCompare.mIsFaceUp)
                         continue;
-                    if (value1 + dominoCompare.mSceneDomino.mValue1 + dominoCompare.mSceneDomino.mValue2 == 12)
+                    if (dominoSum + dominoCompare.mSceneDomino.mValue1 + dominoCompare.mSceneDomino.mValue2 == 12)
                     {
                         GuiManager.Instance.mSolitarePyramid.mRedealButton.interactable = false;
                         GuiManager.Instance.mSolitarePyramid.mRedealCurrentButton.interactable = false;
@@ -330,15 +330,15 @@ namespace DOMINO.CLIENT
 
         public sealed override void OnDominoSelect(DominoPrefab _domino)
         {
-            DominoPyramid pattern = _domino.GetComponent<DominoPyramid>();
+            DominoPyramid pyramidDomino = _domino.GetComponent<DominoPyramid>();
             if (mSelectedDomino == null)
             {
                 _domino.GetComponent<Renderer>().material = GameManagerClientLobby.Instance.mSelectionMaterial;
-                mSelectedDomino = pattern;
+                mSelectedDomino = pyramidDomino;
             }
             else
             {
-                if (mSelectedDomino == pattern)
+                if (mSelectedDomino == pyramidDomino)
                 {
                     mSelectedDomino.GetComponent<Renderer>().material = GameManagerClientLobby.Instance.mNormalMaterial;
                     mSelectedDomino = null;
@@ -347,7 +347,7 @@ namespace DOMINO.CLIENT
                 {
                     if (mSelectedDomino.mSceneDomino.mValue1 + mSelectedDomino.mSceneDomino.mValue2 + _domino.mValue1 + _domino.mValue2 == 12)
                     {
-                        RemovePair(mSelectedDomino, pattern);
+                        RemovePair(mSelectedDomino, pyramidDomino);
                     }
                     else
                     {
