@@ -287,20 +287,20 @@ namespace DOMINO.CLIENT
 		{
 			NetworkReader reader = _msg.reader;
 			GameDominoClient gameClient = GameDominoClient.Instance;
-			int _nextPlayerInGameId = reader.ReadInt32();
+			int nextPlayerInGameId = reader.ReadInt32();
 
-			gameClient.CommandStepCanNotAdd(_nextPlayerInGameId, true);
+			gameClient.CommandStepCanNotAdd(nextPlayerInGameId, true);
 		}
 
 		private void RpcGamePlayerGetMarket(NetworkMessage _msg)
 		{
 			NetworkReader reader = _msg.reader;
 			GameDominoClient gameClient = GameDominoClient.Instance;
-			int _nextPlayerInGameId = reader.ReadInt32();
+			int nextPlayerInGameId = reader.ReadInt32();
 
-			gameClient.AddCommand(new DominoCommandGetMarket(_nextPlayerInGameId, reader.ReadInt32(), reader.ReadInt32()), false);
-			gameClient.AddCommand(new DominoCommandStepPrepare(_nextPlayerInGameId), false);
-			gameClient.AddCommand(new DominoCommandCenterDeck(_nextPlayerInGameId), false);
+			gameClient.AddCommand(new DominoCommandGetMarket(nextPlayerInGameId, reader.ReadInt32(), reader.ReadInt32()), false);
+			gameClient.AddCommand(new DominoCommandStepPrepare(nextPlayerInGameId), false);
+			gameClient.AddCommand(new DominoCommandCenterDeck(nextPlayerInGameId), false);
 		}
 
 		private void RpcGameIsNotAwake(NetworkMessage _msg)
