@@ -26,12 +26,12 @@ namespace DOMINO.CLIENT
 			}
 			cmdRoundStart.mPlayerTime = _time;
 
-			var pd = mPlayer.mDeck;
+			var playerDeck = mPlayer.mDeck;
 			var deck = cmdRoundStart.mDeck;
-			cmdRoundStart.mDominoCount = pd.mDominoCount;
+			cmdRoundStart.mDominoCount = playerDeck.mDominoCount;
 
 			DominoInDeck info; bool[] pairs;
-			DominoInDeck[] dominoInDecks = pd.mDominoInfo;
+			DominoInDeck[] dominoInDecks = playerDeck.mDominoInfo;
 			for (int i = 0; i < dominoInDecks.Length; i++)
 			{
 				info = dominoInDecks[i];
