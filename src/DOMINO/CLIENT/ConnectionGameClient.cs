@@ -115,7 +115,7 @@ namespace DOMINO.CLIENT
 		{
 			GuiManager.Instance.ProcessInput(false, EnumGuiId.WAIT_OTHER_PLAYERS);
 
-			mWriter.StartMessage((short)EnumNetworkGameMessageCode.UserReady);
+			mWriter.StartMessage(EnumNetworkGameMessageCode.UserReady);
 			mWriter.Write(mUserInfo.mUserId);
 			mWriter.Write(mUserInfo.mIdInArray);
 			
@@ -193,7 +193,7 @@ namespace DOMINO.CLIENT
 
 		public void SendIsNotAwake()
 		{
-			mWriter.StartMessage((short)EnumNetworkGameMessageCode.UserIsNotAwake);
+			mWriter.StartMessage(EnumNetworkGameMessageCode.UserIsNotAwake);
 			mWriter.Write(GameDominoClient.Instance.mIdInGameServer);
 			mWriter.Write(GameDominoClient.Instance.mSecure);
 			mWriter.FinishMessage();
@@ -202,7 +202,7 @@ namespace DOMINO.CLIENT
 
 		public void SendPlayerStep(int _value1, int _value2, int _tableEnd)
 		{
-			mWriter.StartMessage((short)EnumNetworkGameMessageCode.UserPlayerStep);
+			mWriter.StartMessage(EnumNetworkGameMessageCode.UserPlayerStep);
 			mWriter.Write(_value1);
 			mWriter.Write(_value2);
 			mWriter.Write(_tableEnd);
@@ -317,7 +317,7 @@ namespace DOMINO.CLIENT
 
 		public void SendCapitulate()
 		{
-			mWriter.StartMessage((short)EnumNetworkGameMessageCode.Capitulate);
+			mWriter.StartMessage(EnumNetworkGameMessageCode.Capitulate);
 			mWriter.Write(GameDominoClient.Instance.mIdInGameServer);
 			mWriter.Write(GameDominoClient.Instance.mSecure);
 			mWriter.FinishMessage();
