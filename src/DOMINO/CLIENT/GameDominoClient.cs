@@ -1061,7 +1061,7 @@ namespace DOMINO.CLIENT
         {
             mRules.ReadRoundEnd(_command);
             mCurCommand = _command;
-			mCurCommandTime = GameManager.sMilliseconds + 10000;
+			mCurCommandTime = GameManager.sMilliseconds + NetworkableConfig.TimeBetweenRounds;
 
 			CheckStepEndPlayerMy();
 
