@@ -492,7 +492,7 @@ namespace DOMINO.CLIENT
 
         public void RoundRestart()
         {
-            Transform tmp;
+            Transform dominoTransform;
             Vector3 pos = Vector3Zero;
 
             float domSize = mDominoSizeExpanded.y;
@@ -500,12 +500,12 @@ namespace DOMINO.CLIENT
             pos.z = -mPattern.mNumDominoInDeck * 0.5f * domSize;
             for (int i = 0; i < mPattern.mNumDominoInDeck; i++)
             {
-                tmp = mSceneDominos[i].transform;
-                tmp.SetParent(mGameScene.mTableConnector);
-                tmp.localPosition = pos;
-                tmp.localRotation = QuaternionDominoStart;
-                tmp.localScale = Vector3One;
-                tmp.gameObject.SetActive(true);
+                dominoTransform = mSceneDominos[i].transform;
+                dominoTransform.SetParent(mGameScene.mTableConnector);
+                dominoTransform.localPosition = pos;
+                dominoTransform.localRotation = QuaternionDominoStart;
+                dominoTransform.localScale = Vector3One;
+                dominoTransform.gameObject.SetActive(true);
 
                 pos.z += domSize;
             }
@@ -1111,7 +1111,7 @@ namespace DOMINO.CLIENT
             float[] newPos = new float[2];
 			Quaternion rotation = QuaternionIdentity;
 			DominoPrefab domPrefab;
-            Transform tmp;
+            Transform dominoTransform;
 			Vector3 endPos = Vector3Zero;
 
 			TableDomino tableDomino = mRules.mTableDominos[0];
@@ -1122,11 +1122,11 @@ namespace DOMINO.CLIENT
 			tableDomino.mIdInScene = 0;
 			domPrefab.Setup(tableDomino.mDominoValue1, tableDomino.mDominoValue2);
 
-			tmp = domPrefab.transform;
-			tmp.SetParent(mTableConnector);
-			tmp.localPosition = endPos;
-			tmp.localRotation = rotation;
-			tmp.localScale = Vector3.one;
+			dominoTransform = domPrefab.transform;
+			dominoTransform.SetParent(mTableConnector);
+			dominoTransform.localPosition = endPos;
+			dominoTransform.localRotation = rotation;
+			dominoTransform.localScale = Vector3.one;
 
 			mRules.TableStep(tableDomino);
 
@@ -1145,11 +1145,11 @@ namespace DOMINO.CLIENT
                 tableDomino.mIdInScene = i;
                 domPrefab.Setup(tableDomino.mDominoValue1, tableDomino.mDominoValue2);
 
-                tmp = domPrefab.transform;
-                tmp.SetParent(mTableConnector);
-                tmp.localPosition = endPos;
-                tmp.localRotation = rotation;
-                tmp.localScale = Vector3.one;
+                dominoTransform = domPrefab.transform;
+                dominoTransform.SetParent(mTableConnector);
+                dominoTransform.localPosition = endPos;
+                dominoTransform.localRotation = rotation;
+                dominoTransform.localScale = Vector3.one;
 
                 mRules.TableStep(tableDomino);
 
