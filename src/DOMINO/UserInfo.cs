@@ -89,7 +89,7 @@ namespace DOMINO
 
         public bool HasNotGameChips()
         {
-            return mChips < 100;
+            return mChips < NetworkableConfig.GameCost;
         }
 
         // return true if level up
@@ -108,8 +108,8 @@ namespace DOMINO
                     mTournamentGameWins++;
                 }
 
-                if (_isNeedChips) { mChips += 200; }
-                _levelScore = 10;
+                if (_isNeedChips) { mChips += NetworkableConfig.GameChipsReward; }
+                _levelScore = NetworkableConfig.LevelScoreWinner;
 
                 
             }
@@ -118,12 +118,12 @@ namespace DOMINO
                 if (mTournamentId == GameManager.sTournamentId)
                     mTournamentGameCount++;
 
-                _levelScore = 3;
+                _levelScore = NetworkableConfig.LevelScoreLooser;
             }
 
             if (mVipTime > GameManager.sSecondsRelative && mTournamentStars > 0)
             {
-                _levelScore += _levelScore * mTournamentStars * 0.2f;
+                _levelScore += _levelScore * mTournamentStars * NetworkableConfig.VipStarExpUp;
             }
 
             mLevelScore += _levelScore;
