@@ -273,14 +273,14 @@ namespace DOMINO.CLIENT
                 mGameSurrendered++;
                 if (mTournamentId == GameManager.sTournamentId)
                 {
-                    mTournamentScore -= 20;
+                    mTournamentScore -= NetworkableConfig.LevelScorePenalty;
                     if (mTournamentScore < 0)
                     {
                         mTournamentScore = 0;
                     }
                 }
 
-                mLevelScore -= 20;
+                mLevelScore -= NetworkableConfig.LevelScorePenalty;
                 if (mLevelScore < 0)
                 {
                     mLevelScore = 0;
@@ -303,7 +303,7 @@ namespace DOMINO.CLIENT
             {
                 if (sLobbyConnectionClient != null)
                 {
-                    sLobbyConnectionClient.ReconnectToNewHost("203.0.113.10", 7000 + mAdditionalPort);
+                    sLobbyConnectionClient.ReconnectToNewHost(NetworkableConfig.LobbyServerHost, NetworkableConfig.ServerPortLobby + mAdditionalPort);
                     return;
                 }
             }
@@ -324,7 +324,7 @@ namespace DOMINO.CLIENT
             }
 
             sLobbyConnectionClient = new ConnectionLobbyClient();
-            sLobbyConnectionClient.Connect("203.0.113.10", 7000 + mAdditionalPort);
+            sLobbyConnectionClient.Connect(NetworkableConfig.LobbyServerHost, NetworkableConfig.ServerPortLobby + mAdditionalPort);
         }
         //------------------------------------------------------------
         public void OnConnect()
@@ -335,7 +335,7 @@ namespace DOMINO.CLIENT
             if (PlayerPrefs.HasKey(sPlayerPref_Id))
             {
                 int id = PlayerPrefs.GetInt(sPlayerPref_Id);
-                if (id >= 100000)
+                if (id >= NetworkableConfig.UserMinId)
                 {
             if (PlayerPrefs.HasKey(sPlayerPref_Pass) && !string.IsNullOrEmpty(PlayerPrefs.GetString(sPlayerPref_Pass)))
             {
@@ -418,7 +418,7 @@ namespace DOMINO.CLIENT
                 if (PlayerPrefs.HasKey(sPlayerPref_Id))
                 {
                     int id = PlayerPrefs.GetInt(sPlayerPref_Id);
-                    if (id >= 100000)
+                    if (id >= NetworkableConfig.UserMinId)
                     {
                         sLobbyConnectionClient.SendGetUserInfo(_phase, PlayerPrefs.GetString(sPlayerPref_Pass), id);
                         return;
@@ -511,7 +511,7 @@ namespace DOMINO.CLIENT
             }
 
             int guest_id = PlayerPrefs.GetInt(sPlayerPref_GuestId);
-            return (guest_id >= 100000 && guest_id != mUserId);
+            return (guest_id >= NetworkableConfig.UserMinId && guest_id != mUserId);
         }
         //------------------------------------------------------------
         public void OnLoginComplete(bool _isTournamentEnd, int _phase, string _pass)
@@ -530,7 +530,7 @@ namespace DOMINO.CLIENT
                 mFriends.Clear();
             }
 
-            if (mUserId < 100000)
+            if (mUserId < NetworkableConfig.UserMinId)
             {
                 Debug.Log("PlayerPrefs mUserId: " + mUserId);
             }
@@ -927,7 +927,7 @@ namespace DOMINO.CLIENT
             }
 
             sGameConnectionClient = new ConnectionGameClient();
-            sGameConnectionClient.Connect(_host, 8000 + mAdditionalPort);
+            sGameConnectionClient.Connect(_host, NetworkableConfig.ServerPortScene + mAdditionalPort);
         }
         //------------------------------------------------------------
         public void SendGameWaitStart(int _gameType, int[] _friendIds = null)
@@ -967,7 +967,7 @@ namespace DOMINO.CLIENT
             {
                 case 0:
                     mChips = _reward;
-                    mDayChipsTime = GameManager.sSecondsRelative + 86400;
+                    mDayChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
                     GuiTopPanel.Instance.ChipsChanged();
                     GuiPageEvents.Instance.GetDayChips();
@@ -975,7 +975,7 @@ namespace DOMINO.CLIENT
                     break;
                 case 1:
                     mChips = _reward;
-                    mLevelChipsTime = GameManager.sSecondsRelative + 86400;
+                    mLevelChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
                     GuiTopPanel.Instance.ChipsChanged();
                     GuiPageEvents.Instance.GetLevelChips();
@@ -983,7 +983,7 @@ namespace DOMINO.CLIENT
                     break;
                 case 2:
                     mChips = _reward;
-                    mRandomGameChipsTime = GameManager.sSecondsRelative + 86400;
+                    mRandomGameChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
                     GuiTopPanel.Instance.ChipsChanged();
                     GuiPageEvents.Instance.GetRandomGameChips();
@@ -991,7 +991,7 @@ namespace DOMINO.CLIENT
                     break;
                 case 3:
                     mTickets = _reward;
-                    mTicketsTime = GameManager.sSecondsRelative + 86400;
+                    mTicketsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
                     GuiTopPanel.Instance.TicketsChanged();
                     GuiPageEvents.Instance.GetTickets();
@@ -1085,7 +1085,7 @@ namespace DOMINO.CLIENT
                 }
                 else if (_isReal)
                 {
-                    mChips -= 100;
+                    mChips -= NetworkableConfig.GameCost;
                     if (mChips < 0)
                     {
                         mChips = 0;
@@ -1177,7 +1177,7 @@ namespace DOMINO.CLIENT
                 return;
             }
 
-            if (mChips < 3000)
+            if (mChips < NetworkableConfig.TournamentCost)
             {
                 GuiPageOkCancel.Instance.Select(GuiManager.Instance.mCurPage, EnumGuiId.TOURNAMENT_NO_CHIPS,
                     GuiManager.Instance.GotoStore, null, EnumGuiId.GOTO_STORE, EnumGuiId.CANCEL);
@@ -1206,7 +1206,7 @@ namespace DOMINO.CLIENT
         public void TournamentStartFromServer(int _id, int chips)
         {
             mTournamentId = _id;
-            mTournamentScore = mUserId * 0.0000001f;
+            mTournamentScore = mUserId * NetworkableConfig.TournamentStartScoreParam;
             mTournaments++;
             mChips = chips;
 
@@ -1238,7 +1238,7 @@ namespace DOMINO.CLIENT
             {
                 GameManager.sTournamentId = _tournamentId;
                 GameManagerClientLobby.sTournamentTimeCur = GameManager.sSecondsRelative;
-                GameManagerClientLobby.sTournamentTimeNext = GameManager.sSecondsRelative + 604800;
+                GameManagerClientLobby.sTournamentTimeNext = GameManager.sSecondsRelative + TimeConverter.SecondsInWeek;
 
                 mTournamentId = 0;
                 mTournamentScore = 0;
