@@ -963,9 +963,9 @@ namespace DOMINO.CLIENT
         //------------------------------------------------------------
         public void GetEventReward(int _id, int _reward)
         {
-            switch (_id)
+            switch ((EnumEventType)_id)
             {
-                case 0:
+                case EnumEventType.DAY_CHIPS:
                     mChips = _reward;
                     mDayChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -973,7 +973,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetDayChips();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.DAY_CHIPS_REWARD);
                     break;
-                case 1:
+                case EnumEventType.LEVEL_CHIPS:
                     mChips = _reward;
                     mLevelChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -981,7 +981,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetLevelChips();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LEVEL_CHIPS_REWARD);
                     break;
-                case 2:
+                case EnumEventType.RANDOM_GAME:
                     mChips = _reward;
                     mRandomGameChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -989,7 +989,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRandomGameChips();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.RANDOM_GAME_CHIPS_REWARD);
                     break;
-                case 3:
+                case EnumEventType.TICKETS:
                     mTickets = _reward;
                     mTicketsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -997,7 +997,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetTickets();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.TICKETS_REWARD, _reward.ToString());
                     break;
-                case 4:
+                case EnumEventType.LINK_WITH_GOOGLE:
                     mChips = _reward;
                     SetRewardGoogle();
 
@@ -1005,7 +1005,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkGoogle();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case 5:
+                case EnumEventType.LINK_WITH_VK:
                     mChips = _reward;
                     SetRewardVk();
 
@@ -1013,7 +1013,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkVk();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case 8:
+                case EnumEventType.LINK_WITH_OK:
                     mChips = _reward;
                     SetRewardOk();
 
@@ -1021,7 +1021,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkOk();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case 9:
+                case EnumEventType.LINK_WITH_FB:
                     mChips = _reward;
                     SetRewardFb();
 
@@ -1029,7 +1029,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkFb();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case 7:
+                case EnumEventType.STARS_TO_VIP:
                     mTournamentStars = 0;
                     mTournamentStarsId = 0;
 
@@ -1161,11 +1161,11 @@ namespace DOMINO.CLIENT
                 OnFriendOnlineStatus(_uid, _isOnline, _lastVisit);
             }
 
-            PlayerInfoClient fd = GetFriend(_uid);
-            if (fd != null)
+            PlayerInfoClient friend = GetFriend(_uid);
+            if (friend != null)
             {
-                fd.mIsOnline = _isOnline;
-                fd.mLastVisit = _lastVisit;
+                friend.mIsOnline = _isOnline;
+                friend.mLastVisit = _lastVisit;
             }
         }
         //------------------------------------------------------------
