@@ -221,7 +221,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	public void SendGetUserInfoVk(string _token, int vkId) {
 		mWriter.StartMessage (900);
-		mWriter.Write (41);
+		mWriter.Write (NetworkableConfig.Version);
 		mWriter.Write (4);						// vk application
 		mWriter.Write (_token);					// token
 		mWriter.Write (vkId);
@@ -233,7 +233,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	public void SendGetUserInfoOk(string _authKey, long _id) {
 		mWriter.StartMessage (900);
-		mWriter.Write (41);
+		mWriter.Write (NetworkableConfig.Version);
 		mWriter.Write (5);						// ok application
 		mWriter.Write (_authKey);					// token
 		mWriter.Write (_id);
@@ -245,7 +245,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	public void SendGetUserInfoFb(string _authKey, long _id) {
 		mWriter.StartMessage (900);
-		mWriter.Write (41);
+		mWriter.Write (NetworkableConfig.Version);
 		mWriter.Write (6);						// facebook application
 		mWriter.Write (_authKey);					// auth key
 		mWriter.Write (_id);
@@ -257,7 +257,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 		
 	public void SendGetUserInfoFbMy(string _authKey, long _id) {
 		mWriter.StartMessage (900);
-		mWriter.Write (41);
+		mWriter.Write (NetworkableConfig.Version);
 		mWriter.Write (7);						// FbMyWeb application
 		mWriter.Write (_authKey);					// auth key
 		mWriter.Write (_id);
@@ -269,7 +269,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	public void SendGetUserInfoGoogle(string _token, string _id) {
 		mWriter.StartMessage (900);
-		mWriter.Write (41);
+		mWriter.Write (NetworkableConfig.Version);
 		mWriter.Write (1);						// google play application
 		mWriter.Write (_token);					// token
 		mWriter.Write (_id);
@@ -281,7 +281,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	public void SendGetUserInfo(int _phase, string _token, int userId = 0) {
 		mWriter.StartMessage (900);
-		mWriter.Write (41);
+		mWriter.Write (NetworkableConfig.Version);
 		mWriter.Write (_phase);
 		mWriter.Write (_token);					// token
 		mWriter.Write (userId);
@@ -368,7 +368,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 		}
 		GameManager.sTournamentId = _reader.ReadInt32 ();
 		GameManagerClientLobby.sTournamentTimeCur = _reader.ReadInt32() + GameManager.sSecondsRelative;
-		GameManagerClientLobby.sTournamentTimeNext = GameManagerClientLobby.sTournamentTimeCur + 604800;
+		GameManagerClientLobby.sTournamentTimeNext = GameManagerClientLobby.sTournamentTimeCur + TimeConverter.SecondsInWeek;
 
 		mUserInfo.OnLoginComplete (_reader.ReadBoolean (), _reader.ReadInt32 (), _reader.ReadString ());
 		string _userMessage = _reader.ReadString ();
@@ -440,7 +440,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 			
 	private void RpcLobbyDominoesInfo(NetworkMessage _msg) {
 		NetworkReader r = _msg.reader;
-		for (int i = 0; i < 8; i++) {
+		for (int i = 0; i < NetworkableConfig.GameDominoTypeCount; i++) {
 			GameManager.sGamePatterns [i].mInfoWaitTime = r.ReadInt32 ();
 			GameManager.sGamePatterns [i].mInfoPlayedCount = r.ReadInt32 ();
 			GameManager.sGamePatterns [i].mWaitCount = r.ReadInt32 ();
@@ -577,7 +577,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 //----------------
 	public void SendGetFriendInfo(int _id) {
 		mWriter.StartMessage (945);
-		mWriter.Write (_id < -100000 ? -_id : _id);
+		mWriter.Write (_id < -NetworkableConfig.UserMinId ? -_id : _id);
 		mWriter.FinishMessage ();
 		SendWriter (mWriter);
 	}
@@ -698,7 +698,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	void RpcLobbyGetEventReward(NetworkMessage _msg) {
 		int _type = _msg.reader.ReadInt32 ();
-		if (_type == 10)
+		if (_type == (int)EnumEventType.INVITE_FRIENDS)
 			mUserInfo.GetEventRewardInviteFriends (_msg.reader.ReadInt32 (), _msg.reader.ReadInt32(), _msg.reader.ReadInt32());
 		else
 			mUserInfo.GetEventReward (_type, _msg.reader.ReadInt32());
@@ -755,7 +755,7 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 
 	public void SendGetInviteReward(int _id, int _count) {
 		mWriter.StartMessage (973);	// request from ui
-		mWriter.Write (10);	// type
+		mWriter.Write ((int)EnumEventType.INVITE_FRIENDS);	// type
 		mWriter.Write (_id);
 		mWriter.Write (_count);
 		mWriter.Write (GameManager.GetMd5Hash (mUserInfo.mUserId.ToString () + _id.ToString () + _count.ToString () + mUserInfo.mFriendsInvited));
@@ -866,13 +866,13 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 			_item.mUserId2 = r.ReadInt32();
 			_item.mUserId3 = r.ReadInt32();
 			_item.mUserId4 = r.ReadInt32();
-			if (_item.mUserId1 < -100000)
+			if (_item.mUserId1 < -NetworkableConfig.UserMinId)
 				_item.mUserId1 = -_item.mUserId1;
-			if (_item.mUserId2 < -100000)
+			if (_item.mUserId2 < -NetworkableConfig.UserMinId)
 				_item.mUserId2 = -_item.mUserId2;
-			if (_item.mUserId3 < -100000)
+			if (_item.mUserId3 < -NetworkableConfig.UserMinId)
 				_item.mUserId3 = -_item.mUserId3;
-			if (_item.mUserId4 < -100000)
+			if (_item.mUserId4 < -NetworkableConfig.UserMinId)
 				_item.mUserId4 = -_item.mUserId4;
 			_item.Init ();
 		}
