@@ -203,10 +203,10 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 			goto default;
 
 		default:
-			string s = LocalizeManager.GetText (_id);
-			if (string.IsNullOrEmpty (s))
+			string text = LocalizeManager.GetText (_id);
+			if (string.IsNullOrEmpty (text))
 				return;
-			GuiManager.Instance.ShowMessage (s);
+			GuiManager.Instance.ShowMessage (text);
 			break;
 		}
 	}
@@ -527,8 +527,8 @@ public class ConnectionLobbyClient : NetworkClient {			// connection on client t
 		NetworkReader r = _msg.reader;
 		GameDominoClient.Instance.mGameHash = r.ReadString ();
 		GameDominoClient.Instance.mIdInGameServer = r.ReadInt32 ();
-		string s = r.ReadString ();
-		mUserInfo.HandoverToGame (s);
+		string host = r.ReadString ();
+		mUserInfo.HandoverToGame (host);
 	}
 
 	private void RpcLobbyGameEnd(NetworkMessage _msg) {
