@@ -54,8 +54,6 @@ namespace DOMINO.CLIENT
         {
             float designRatio = 1.6f; 
             Camera camera = Camera.main;
-            int sw = Screen.width;
-            int sh = Screen.height;
             float width = Screen.width, height = Screen.height;
             float realRatio = width / height;
             float scaleheight = designRatio / realRatio;
@@ -480,13 +478,12 @@ namespace DOMINO.CLIENT
         }
         public static string GetTimerReverseString(int _expire)
         {
-            int sec = _expire - sSecondsRelative;
-            return GetTimeString(sec);
+            return GetTimeString(_expire - sSecondsRelative);
         }
         public static string GetTimeString(int _seconds)
         {
-            int days = _seconds / 86400;
-            int ostSec = _seconds % 86400;
+            int days = _seconds / TimeConverter.SecondsInDay;
+            int ostSec = _seconds % TimeConverter.SecondsInDay;
             int hours = ostSec / 3600;
             ostSec %= 3600;
             int minutes = ostSec / 60;
@@ -511,7 +508,7 @@ namespace DOMINO.CLIENT
             int temp = _seconds / 2592000;
             if (temp > 0)
                 return LocalizeManager.GetGuiText(EnumGuiId.TIME_AGO_MONTH);
-            temp = _seconds / 86400;
+            temp = _seconds / TimeConverter.SecondsInDay;
             if (temp > 0)
                 return LocalizeManager.GetGuiText(EnumGuiId.TIME_AGO, temp, LocalizeManager.GetGuiText(EnumGuiId.DAYS_SYMBOL));
             temp = _seconds / 3600;
