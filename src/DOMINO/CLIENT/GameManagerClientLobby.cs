@@ -284,8 +284,8 @@ namespace DOMINO.CLIENT
                 GuiManager.Instance.ShowMessage(EnumGuiId.AUTH_ERROR, null, EnumGuiId.OK);
                 return;
             }
-            string fbToken = mSigningParams[0];
-            if (string.IsNullOrEmpty(fbToken))
+            string okToken = mSigningParams[0];
+            if (string.IsNullOrEmpty(okToken))
             {
                 mSigningParams = null;
                 GuiManager.Instance.ShowMessage(EnumGuiId.AUTH_ERROR, null, EnumGuiId.OK);
@@ -304,11 +304,11 @@ namespace DOMINO.CLIENT
             mSigningParams[3] = null;
 
             if (mIsNormalConnect)
-                mUserInfo.GetUserInfoOk(fbToken, playerId);
+                mUserInfo.GetUserInfoOk(okToken, playerId);
             else
             {
                 mIsNormalConnect = true;
-                mUserInfo.SendSignAccountOk(fbToken, playerId);
+                mUserInfo.SendSignAccountOk(okToken, playerId);
             }
         }
         public void OnSignInVk(string _token)
@@ -325,8 +325,8 @@ namespace DOMINO.CLIENT
                 GuiManager.Instance.ShowMessage(EnumGuiId.AUTH_ERROR, null, EnumGuiId.OK);
                 return;
             }
-            string fbToken = mSigningParams[0];
-            if (string.IsNullOrEmpty(fbToken))
+            string vkToken = mSigningParams[0];
+            if (string.IsNullOrEmpty(vkToken))
             {
                 mSigningParams = null;
                 GuiManager.Instance.ShowMessage(EnumGuiId.AUTH_ERROR, null, EnumGuiId.OK);
@@ -345,11 +345,11 @@ namespace DOMINO.CLIENT
             mSigningParams[3] = null;
 
             if (mIsNormalConnect)
-                mUserInfo.GetUserInfoVk(fbToken, playerId);
+                mUserInfo.GetUserInfoVk(vkToken, playerId);
             else
             {
                 mIsNormalConnect = true;
-                mUserInfo.SendSignAccountVk(fbToken, playerId);
+                mUserInfo.SendSignAccountVk(vkToken, playerId);
             }
         }
         public void OnSignInFb(string _token)
@@ -406,8 +406,8 @@ namespace DOMINO.CLIENT
                 GuiManager.Instance.ShowMessage(EnumGuiId.AUTH_ERROR, null, EnumGuiId.OK);
                 return;
             }
-            string fbToken = mSigningParams[0];
-            if (string.IsNullOrEmpty(fbToken))
+            string googleToken = mSigningParams[0];
+            if (string.IsNullOrEmpty(googleToken))
             {
                 mSigningParams = null;
                 GuiManager.Instance.ShowMessage(EnumGuiId.AUTH_ERROR, null, EnumGuiId.OK);
@@ -435,11 +435,11 @@ namespace DOMINO.CLIENT
             mSigningParams[4] = null;
             
             if (mIsNormalConnect)
-                mUserInfo.GetUserInfoGoogle(fbToken, playerId);
+                mUserInfo.GetUserInfoGoogle(googleToken, playerId);
             else
             {
                 mIsNormalConnect = true;
-                mUserInfo.SendSignAccountGoogle(fbToken, playerId);
+                mUserInfo.SendSignAccountGoogle(googleToken, playerId);
             }
         }
         public void OnLobbyConnect(bool _isGoogle, bool _isVk, bool _isOk, bool _isFb)
