@@ -548,7 +548,7 @@ namespace DOMINO.CLIENT
             else
             {
                 mInGameMessage.Show(EnumGuiId.ROUND_END, 3f);
-                ShowProgressBar(10000, EnumGuiId.ROUND_START_SECONDS, _command); // И через 10 секунд закрываем это все
+                ShowProgressBar(NetworkableConfig.TimeBetweenRounds, EnumGuiId.ROUND_START_SECONDS, _command); // И через 10 секунд закрываем это все
             }
         }
         public void OnScoreChanged()
@@ -786,7 +786,7 @@ namespace DOMINO.CLIENT
         {
             if (soundLevel > 0)
             {
-                mAudioSource.volume = ((float)soundLevel) * 0.01f;
+                mAudioSource.volume = soundLevel * 0.01f;
                 mIsSoundOn = true;
             }
             else
@@ -1068,7 +1068,7 @@ namespace DOMINO.CLIENT
             mGameStarterIsMy = true;
 
             mGameStarterType = cPractice;
-            mSelectedSolitaireType = ((int)(_button.mType));
+            mSelectedSolitaireType = (int)_button.mType;
             GuiPageNoTickets.Instance.Select(mCurPage);
         }
     }
