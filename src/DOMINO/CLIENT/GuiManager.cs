@@ -650,9 +650,9 @@ namespace DOMINO.CLIENT
             {
                 mGuiPlayerCur.Unselect();
             }
-            bool _isMy = mGuiPlayerCur != _player;
+            bool _isRealSelect = mGuiPlayerCur != _player;
             mGuiPlayerCur = _player;
-            return mGuiPlayerCur.StepPrepare(_command, _time, _isMy);
+            return mGuiPlayerCur.StepPrepare(_command, _time, _isRealSelect);
         }
 
         public void PlayerStepCanNot(GuiPlayer _player)
