@@ -9,7 +9,7 @@ namespace DOMINO.CLIENT
         public OptionsClient()
 		{
 			Instance = this;
-			mGraphicLevel = 1;
+			mGraphicLevel = (int)EnumOptionsGraphicLevel.MEDIUM;
 			mSoundEffectLevel = 100;
 			mVibration = false;
             mLoadAvatars = true;
@@ -17,10 +17,10 @@ namespace DOMINO.CLIENT
 
 		public void Init()
 		{
-            if (mGraphicLevel == 3)
-                mGraphicLevel = 1;
-            else if (mGraphicLevel == 4)
-                mGraphicLevel = 2;
+            if (mGraphicLevel == (int)EnumOptionsGraphicLevel.MEDIUM_PC)
+                mGraphicLevel = (int)EnumOptionsGraphicLevel.MEDIUM;
+            else if (mGraphicLevel == (int)EnumOptionsGraphicLevel.HIGH_PC)
+                mGraphicLevel = (int)EnumOptionsGraphicLevel.HIGH;
 
             SetupGraphicLevel(mGraphicLevel);
 			SetupSoundEffectLevel(mSoundEffectLevel);
@@ -28,7 +28,7 @@ namespace DOMINO.CLIENT
 		
 		public void SetupGraphicLevel(int level)
 		{
-			if (level < 0 || level >= 5) return;
+			if (level < 0 || level >= (int)EnumOptionsGraphicLevel.COUNT) return;
 			mGraphicLevel = level;
 			QualitySettings.SetQualityLevel(mGraphicLevel, true);
 		}
