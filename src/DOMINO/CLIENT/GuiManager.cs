@@ -650,9 +650,9 @@ namespace DOMINO.CLIENT
             {
                 mGuiPlayerCur.Unselect();
             }
-            bool _isRealSelect = mGuiPlayerCur != _player;
+            bool isRealSelect = mGuiPlayerCur != _player;
             mGuiPlayerCur = _player;
-            return mGuiPlayerCur.StepPrepare(_command, _time, _isRealSelect);
+            return mGuiPlayerCur.StepPrepare(_command, _time, isRealSelect);
         }
 
         public void PlayerStepCanNot(GuiPlayer _player)

@@ -963,9 +963,9 @@ namespace DOMINO.CLIENT
         //------------------------------------------------------------
         public void GetEventReward(int _id, int _reward)
         {
-            switch ((EnumEventType)_id)
+            switch (_id)
             {
-                case EnumEventType.DAY_CHIPS:
+                case 0:
                     mChips = _reward;
                     mDayChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -973,7 +973,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetDayChips();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.DAY_CHIPS_REWARD);
                     break;
-                case EnumEventType.LEVEL_CHIPS:
+                case 1:
                     mChips = _reward;
                     mLevelChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -981,7 +981,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetLevelChips();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LEVEL_CHIPS_REWARD);
                     break;
-                case EnumEventType.RANDOM_GAME:
+                case 2:
                     mChips = _reward;
                     mRandomGameChipsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -989,7 +989,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRandomGameChips();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.RANDOM_GAME_CHIPS_REWARD);
                     break;
-                case EnumEventType.TICKETS:
+                case 3:
                     mTickets = _reward;
                     mTicketsTime = GameManager.sSecondsRelative + TimeConverter.SecondsInDay;
 
@@ -997,7 +997,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetTickets();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.TICKETS_REWARD, _reward.ToString());
                     break;
-                case EnumEventType.LINK_WITH_GOOGLE:
+                case 4:
                     mChips = _reward;
                     SetRewardGoogle();
 
@@ -1005,7 +1005,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkGoogle();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case EnumEventType.LINK_WITH_VK:
+                case 5:
                     mChips = _reward;
                     SetRewardVk();
 
@@ -1013,7 +1013,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkVk();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case EnumEventType.LINK_WITH_OK:
+                case 8:
                     mChips = _reward;
                     SetRewardOk();
 
@@ -1021,7 +1021,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkOk();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case EnumEventType.LINK_WITH_FB:
+                case 9:
                     mChips = _reward;
                     SetRewardFb();
 
@@ -1029,7 +1029,7 @@ namespace DOMINO.CLIENT
                     GuiPageEvents.Instance.GetRewardLinkFb();
                     GuiManager.Instance.ShowInfoPanel(EnumGuiId.LINK_REWARD);
                     break;
-                case EnumEventType.STARS_TO_VIP:
+                case 7:
                     mTournamentStars = 0;
                     mTournamentStarsId = 0;
 
